@@ -1,0 +1,17 @@
+namespace CommonHelper
+{
+    /// <summary>
+    /// The member name, not its number, is written into each log line.
+    /// </summary>
+    public enum TypeEnum
+    {
+        OutLook,
+        Form,
+        Ribbon,
+        Server,
+        DB,
+        Test,
+        JsonModel,
+        CommonHelper
+    }
+}

@@ -1,0 +1,91 @@
+using CommonHelper;
+
+namespace DBHelper.Model
+{
+    /// <summary>
+    /// 高级设置
+    /// </summary>
+    public class AdvancedSettingModel
+    {
+        /// <summary>
+        /// Defaults are automatic proxy detection over HTTP, no proxy credentials, and neither
+        /// certification nor company user.
+        /// </summary>
+        public AdvancedSettingModel()
+        {
+            ID = 1;
+            ProxyMethod = ProxyMethodType.Auto;
+            ProxyInternet = ProxyInternetType.HTTP;
+            ProxyAddress = "";
+            // The port is kept as text, with "0" as the default.
+            ProxyPort = "0";
+            ProxyUser = "";
+            ProxyCheckPassword = false;
+            ProxyPassword = "";
+            // Server and authentication addresses default from configuration, without a trailing
+            // slash.
+            ServerAddress = Common.Cfg.ServerAddressNoEndSlash;
+            UseCertification = false;
+            CertificationAddress = Common.Cfg.AuthAddressNoEndSlash;
+            UseCompanyUser = false;
+        }
+        public int ID { get; set; }
+        public ProxyMethodType ProxyMethod { get; set; }
+        public ProxyInternetType ProxyInternet { get; set; }
+        public string ProxyAddress { get; set; }
+        public string ProxyPort { get; set; }
+        public bool ProxyCheckPassword { get; set; }
+        public string ProxyUser { get; set; }
+        public string ProxyPassword { get; set; }
+        public string ServerAddress { get; set; }
+        public bool UseCertification { get; set; }
+        public string CertificationAddress { get; set; }
+        public bool UseCompanyUser { get; set; }
+
+        /// <summary>
+        /// Overwrites every field of asm, ID included, so asm must not be null.
+        /// </summary>
+        public void CopyTo(AdvancedSettingModel asm)
+        {
+            asm.ID = ID;
+            asm.ProxyMethod = ProxyMethod;
+            asm.ProxyInternet = ProxyInternet;
+            asm.ProxyAddress = ProxyAddress;
+            asm.ProxyPort = ProxyPort;
+            asm.ProxyCheckPassword = ProxyCheckPassword;
+            asm.ProxyUser = ProxyUser;
+            asm.ProxyPassword = ProxyPassword;
+            asm.ServerAddress = ServerAddress;
+            asm.UseCertification = UseCertification;
+            asm.CertificationAddress = CertificationAddress;
+            asm.UseCompanyUser = UseCompanyUser;
+        }
+
+        /// <summary>
+        /// NoUse is 0, so Auto is 1 and Manual is 2.
+        /// </summary>
+        public enum ProxyMethodType
+        {
+            /// <summary>
+            /// 不使用
+            /// </summary>
+            NoUse = 0,
+            /// <summary>
+            /// 自动检测
+            /// </summary>
+            Auto,
+            /// <summary>
+            /// 使用代理服务器
+            /// </summary>
+            Manual
+        }
+        public enum ProxyInternetType
+        {
+            /// <summary>
+            /// 网页
+            /// </summary>
+            HTTP = 0,
+            
+        }
+    }
+}

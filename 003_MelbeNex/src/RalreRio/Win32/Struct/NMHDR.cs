@@ -1,0 +1,26 @@
+using System;
+
+namespace RalreRio.Win32.Struct
+{
+    /// <summary>
+    /// Notification header whose fields run in the order hwndFrom, idFrom, code.
+    /// </summary>
+    internal struct NMHDR
+    {
+        internal IntPtr hwndFrom;
+
+        internal int idFrom;
+
+        internal int code;
+
+        /// <summary>
+        /// The argument is ignored; every field starts at zero.
+        /// </summary>
+        internal NMHDR(int flag)
+        {
+            this.hwndFrom = IntPtr.Zero;
+            this.idFrom = 0;
+            this.code = 0;
+        }
+    }
+}

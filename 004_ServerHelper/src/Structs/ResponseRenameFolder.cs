@@ -1,0 +1,12 @@
+namespace ServerHelper.Structs
+{
+    /// <summary>
+    /// Adds no fields; the result is in the inherited members.
+    /// </summary>
+    public class ResponseRenameFolder : ResponseBase
+    {
+        public ResponseRenameFolder()
+        {
+        }
+    }
+}
