@@ -22,9 +22,10 @@ fi
 export MONO_IOMAP=all
 # the tests get a fresh application data folder of their own
 export XDG_CONFIG_HOME=$(mktemp -d)
-runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+# the runner sits beside the tests, so that the add-in finds Config.xml in the application folder
+cp "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')"/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Debug/
 mkdir -p build
-mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none -xml build/results.xml "$@"
+mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/Tests.dll -noappdomain -parallel none -xml build/results.xml "$@"
 rc=$?
 passed=$(grep -o 'passed="[0-9]*"' build/results.xml 2>/dev/null | head -1 | tr -dc 0-9)
 failed=$(grep -o 'failed="[0-9]*"' build/results.xml 2>/dev/null | head -1 | tr -dc 0-9)

@@ -1238,11 +1238,8 @@ namespace ServerHelper
                         var json = new JavaScriptSerializer();
                         var models = json.Deserialize<ResponseLogin>(tr.Response);
 
-                        if(!string.IsNullOrEmpty(models.evritra_token))
-                        {
-                            evritra_token = models.evritra_token;
-                            lVerifyTime = models.currentTime;
-                        }
+                        evritra_token = models.evritra_token;
+                        lVerifyTime = models.currentTime;
                     }
                     catch (System.Exception ex)
                     {
@@ -1439,8 +1436,7 @@ namespace ServerHelper
             {
                 if (taskmgr_ == null)
                 {
-                    Type type = Type.GetTypeFromCLSID(new Guid("{9D2086E7-106C-4F80-8F56-D97C2AAA8B37}"));
-                    taskmgr_ = (LDTransMgr)Activator.CreateInstance(type);
+                    taskmgr_ = new LDTransMgr();
                 }
 
                 GetHostContentUrl();

@@ -53,6 +53,8 @@ namespace CommonHelper
         public static string from = "";                     // 签名
         public static string neid = "";                     // 邮箱域心跳信息
         public static string prefix_neid = "";              // 邮箱域里主机名前面内容
+        public static string nsid = "";
+        public static string pid = "";
 
         public static LDConfigure.LDDefaultConfig Cfg;
 

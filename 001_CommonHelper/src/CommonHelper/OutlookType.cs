@@ -10,6 +10,7 @@ namespace CommonHelper
         /// </summary>
         PublicCloud = 0,
         PrivateCloud = 1,
-        CustomizeCloud = 2
+        CustomizeCloud = 2,
+        ShareOut = 3
     }
 }

@@ -12,6 +12,17 @@ namespace CommonHelper
         DB,
         Test,
         JsonModel,
-        CommonHelper
+        CommonHelper,
+        LOG4NET,
+        Log4Net,
+        File,
+        Trace,
+        DailyFile,
+        Console,
+        LEVEL_DEBUG,
+        LogFile,
+        Plugins,
+        TRANSFERENGINE,
+        UserInfo
     }
 }

@@ -22,9 +22,9 @@ namespace DBHelper.Model
             ProxyUser = "";
             ProxyCheckPassword = false;
             ProxyPassword = "";
-            // Server and authentication addresses default from configuration, without a trailing
-            // slash.
-            ServerAddress = Common.Cfg.ServerAddressNoEndSlash;
+            // Server and authentication addresses default from configuration, the server address
+            // with the trailing slash that ApplyServerSetting stores it with.
+            ServerAddress = Common.Cfg.ServerAddressWithEndSlash;
             UseCertification = false;
             CertificationAddress = Common.Cfg.AuthAddressNoEndSlash;
             UseCompanyUser = false;
@@ -77,7 +77,10 @@ namespace DBHelper.Model
             /// <summary>
             /// 使用代理服务器
             /// </summary>
-            Manual
+            Manual,
+            NoProxy = NoUse,
+            AutoProxy = Auto,
+            ManualProxy = Manual
         }
         public enum ProxyInternetType
         {
