@@ -4,6 +4,17 @@ using CommonHelper;
 namespace MelbeNex
 {
     /// <summary>
+    /// Upload state of an attachment: queued, going up, its link is in the mail, or failed.
+    /// </summary>
+    public enum UploadStates
+    {
+        Await,
+        Uploading,
+        Uploaded,
+        Failed
+    }
+
+    /// <summary>
     /// Upload state of one attachment of one mail. It holds the COM mail and attachment objects, so
     /// their lifetime follows this item while it remains listed.
     /// </summary>

@@ -4,6 +4,12 @@ namespace MelbeNex
 {
     partial class LORibbonExplorer : Microsoft.Office.Tools.Ribbon.RibbonBase
     {
+        public LORibbonExplorer()
+            : base(Globals.Factory.GetRibbonFactory())
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Required designer variable.
         /// </summary>

@@ -9,10 +9,9 @@ using System.Security.Cryptography;
 
 using MelbeNex.Properties;
 using MelbeNex.Forms;
-using SettingWorker;
 using CommonHelper;
 using DBHelper;
-using DBHelper.DBModel;
+using DBHelper.Model;
 
 using ServerHelper;
 using System.IO;

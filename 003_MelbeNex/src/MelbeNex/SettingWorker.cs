@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace MelbeNex
 {
-    public class SettingWorker : PropertyChangedBase
+    public class SettingWorker : CommonHelper.PropertyChangedBase
     {
         private SettingWorker()
         {

@@ -42,6 +42,12 @@ namespace MelbeNex
         //保存云附件的路径
         string cloudSavePath_ = null;
 
+        public LORibbonWriteMail()
+            : base(Globals.Factory.GetRibbonFactory())
+        {
+            InitializeComponent();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -435,7 +441,7 @@ namespace MelbeNex
                     if (!string.IsNullOrWhiteSpace(uei.Response))
                     {
                         JavaScriptSerializer sz = new JavaScriptSerializer();
-                        ErrorJson base_resp = sz.Deserialize<ErrorJson>(uei.Response);
+                        ServerHelper.Structs.ErrorInfo base_resp = sz.Deserialize<ServerHelper.Structs.ErrorInfo>(uei.Response);
                         System.Windows.Forms.MessageBox.Show(
                             base_resp.Message,
                             "提示");
@@ -512,6 +518,7 @@ namespace MelbeNex
                 btnShowProgress.Visible = true;
 
                 isAnimation = true;
+                progressValue_ = 0;
 
                 MailSavePath mailSavePath = MailSavePathManager.Instance.FindMailSavePathByMailItemObj(CurMailItem);
 

@@ -5,7 +5,7 @@ using MelbeNex.Controls;
 using ServerHelper;
 using ServerHelper.JsonModel;
 using DBHelper;
-using DBHelper.DBModel;
+using DBHelper.Model;
 using System.Threading;
 using CommonHelper;
 using System.Security.Cryptography;
@@ -209,7 +209,7 @@ namespace MelbeNex.Forms
                     System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                     try
                     {
-                        ErrorJson eoj = jsonSerializer.Deserialize<ErrorJson>(response.Response);
+                        ServerHelper.Structs.ErrorInfo eoj = jsonSerializer.Deserialize<ServerHelper.Structs.ErrorInfo>(response.Response);
                         System.Windows.Forms.MessageBox.Show(eoj.Message, "提示");
                     }
                     catch (SystemException ex)
@@ -223,7 +223,7 @@ namespace MelbeNex.Forms
                     System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                     try
                     {
-                        ErrorJson eoj = jsonSerializer.Deserialize<ErrorJson>(response.Response);
+                        ServerHelper.Structs.ErrorInfo eoj = jsonSerializer.Deserialize<ServerHelper.Structs.ErrorInfo>(response.Response);
                         // For other codes, only this one server message is shown. Every other
                         // failure closes nothing and shows nothing, so the dialog stays open for
                         // another try.

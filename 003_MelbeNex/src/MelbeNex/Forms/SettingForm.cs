@@ -13,7 +13,6 @@ using RalreRio.Win32.Const;
 using RalreRio.Win32.Struct;
 using RalreRio.Win32;
 using System.IO;
-using RalreRio.Win32.Enum;
 using DBHelper;
 using DBHelper.Model;
 

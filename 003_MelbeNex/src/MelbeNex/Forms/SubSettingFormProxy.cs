@@ -1,5 +1,5 @@
 using MelbeNex.Controls;
-using MelbeNex.SettingWorker;
+using static MelbeNex.SettingWorker;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -94,6 +94,8 @@ namespace MelbeNex.Forms
             try
             {
                 SettingWorker.Work.ShowSettingForm(true);
+                // mono leaves this dialog disabled when the settings dialog ends by Hide()
+                this.Enabled = true;
             }
             catch (System.Exception ex)
             {

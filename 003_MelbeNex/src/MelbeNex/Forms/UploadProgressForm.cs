@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using MelbeNex.Codes;
 using MelbeNex.Controls;
 using MelbeNex.Properties;
 using CommonHelper;
-using DataUploadOutlook;
 using ServerHelper;
 using ServerHelper.Structs;
 using Outlook = Microsoft.Office.Interop.Outlook;
