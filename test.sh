@@ -7,6 +7,7 @@ need=""
 command -v mono >/dev/null || need="$need mono-complete"
 command -v Xvfb >/dev/null || need="$need xvfb"
 command -v xdg-open >/dev/null || need="$need xdg-utils"
+command -v gcc >/dev/null || need="$need gcc"
 dpkg -s libsqlite3-0 >/dev/null 2>&1 || need="$need libsqlite3-0"
 if [ -n "$need" ]; then
   apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y $need || exit 1
@@ -20,12 +21,14 @@ if [ -z "${DISPLAY:-}" ]; then
   sleep 1
 fi
 export MONO_IOMAP=all
+# lets Process.Start(url) hand the URL to xdg-open under mono (stubs/UrlOpen)
+mkdir -p build
+gcc -shared -fPIC -o build/liburlopen.so stubs/UrlOpen/urlopen.c -ldl || exit 1
 # the tests get a fresh application data folder of their own
 export XDG_CONFIG_HOME=$(mktemp -d)
 # the runner sits beside the tests, so that the add-in finds Config.xml in the application folder
 cp "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')"/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Debug/
-mkdir -p build
-mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/Tests.dll -noappdomain -parallel none -xml build/results.xml "$@"
+LD_PRELOAD="$PWD/build/liburlopen.so" mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/Tests.dll -noappdomain -parallel none -xml build/results.xml "$@"
 rc=$?
 passed=$(grep -o 'passed="[0-9]*"' build/results.xml 2>/dev/null | head -1 | tr -dc 0-9)
 failed=$(grep -o 'failed="[0-9]*"' build/results.xml 2>/dev/null | head -1 | tr -dc 0-9)

@@ -282,7 +282,7 @@ namespace MelbeNex
                 UploadFailed(mailItem, items);
                 worker.ShowProgressForm(false);
                 worker.Cancel();
-                MessageBox.Show("传输数据异常,请重试!", "提示");
+                MessageBox.Show(MsgString.DataTransferException, MsgString.Title);
             };
 
             List<string> files = new List<string>();
