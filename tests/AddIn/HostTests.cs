@@ -1,47 +1,41 @@
-using System;
-using System.IO;
 using System.Linq;
 using CommonHelper;
 using MelbeNex;
-using Microsoft.Office.Tools.Outlook;
 using Microsoft.Office.Tools.Ribbon;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace Tests
 {
-    public class HostTests
+    public class HostTests : AddInTest
     {
-        [Fact]
-        public void StartupInitsTheSettingsAndEachWindowGetsItsRibbon()
+        public HostTests(AddInFixture fixture)
+            : base(fixture)
         {
-            CloudServer.Server server = new CloudServer.Server(Path.Combine(Path.GetTempPath(), "hosttests_" + Guid.NewGuid().ToString("N")), 8093);
-            server.Start();
-            try
-            {
-                Outlook.Application application = new Outlook.Application("15.0.4420.1017");
-                ThisAddIn addIn = new ThisAddIn(new Factory(application));
-                addIn.OnStartup();
+        }
 
-                Assert.Equal("15.0.4420.1017", Common.OutLookVersion);
-                Assert.Equal(OutlookEnum.VERSION_2013, addIn.OutlookVersion);
-                Assert.NotNull(SettingWorker.Work.UserModel);
-                Assert.NotNull(SettingWorker.Work.SettingForm);
+        [Fact]
+        public void StartLogsTheSavedUserInAgainAndEachWindowGetsItsRibbon()
+        {
+            fixture_.LogIn("alice", "alice123");
+            fixture_.Restart();
 
-                RibbonBase explorer = addIn.Ribbons.LoadRibbons(application.ActiveExplorer(), "Microsoft.Outlook.Explorer").Single();
-                Assert.IsType<LORibbonExplorer>(explorer);
-                Assert.Equal(Common.Cfg.SoftwareName, explorer.Tabs[0].Groups[0].Label);
+            Assert.Equal("16.0.0.0", Common.OutLookVersion);
+            Assert.Equal(OutlookEnum.VERSION_2016, fixture_.AddIn.OutlookVersion);
+            Assert.True(SettingWorker.Work.IsLogin);
+            Assert.Equal("alice", SettingWorker.Work.UserModel.UserName);
+            Assert.Equal("alice@example.com", SettingWorker.Work.CurrentUserInfo.Email);
+            Assert.Equal("127.0.0.1", ServerMgr.Mgr.Domains.Single().Host);
 
-                Outlook.Inspector inspector = application.Inspectors.Add(new Outlook.MailItem(application));
-                RibbonBase compose = addIn.Ribbons.LoadRibbons(inspector, "Microsoft.Outlook.Mail.Compose").Single();
-                Assert.IsType<LORibbonWriteMail>(compose);
-                Assert.Equal(Common.Cfg.SoftwareName, compose.Tabs[0].Groups[0].Label);
-                addIn.OnShutdown();
-            }
-            finally
-            {
-                server.Stop();
-            }
+            Outlook.Application application = fixture_.Application;
+            RibbonBase explorer = fixture_.AddIn.Ribbons.LoadRibbons(application.ActiveExplorer(), "Microsoft.Outlook.Explorer").Single();
+            Assert.IsType<LORibbonExplorer>(explorer);
+            Assert.Equal(Common.Cfg.SoftwareName, explorer.Tabs[0].Groups[0].Label);
+            Outlook.Inspector inspector = application.Inspectors.Add(new Outlook.MailItem(application));
+            RibbonBase compose = fixture_.AddIn.Ribbons.LoadRibbons(inspector, "Microsoft.Outlook.Mail.Compose").Single();
+            Assert.IsType<LORibbonWriteMail>(compose);
+            Assert.Equal(Common.Cfg.SoftwareName, compose.Tabs[0].Groups[0].Label);
+            Assert.Empty(dialogs_.Messages);
         }
     }
 }

@@ -4,59 +4,29 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using DBHelper;
 using DBHelper.Model;
 using MelbeNex;
 using MelbeNex.Forms;
-using Microsoft.Office.Tools.Outlook;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace Tests
 {
     /// <summary>
-    /// The add-in started in the host stand-in, with alice logged in on the server stand-in.
+    /// Issue 6's send jobs through ThisAddIn's send handler, with alice logged in and cloud
+    /// attachments on for every attachment, sent by the stored choice without a prompt.
     /// </summary>
-    public class SendFixture : IDisposable
+    public class SendTests : AddInTest
     {
-        public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "sendtests_" + Guid.NewGuid().ToString("N"));
-        public readonly CloudServer.Server Server;
-        public readonly Outlook.Application Application = new Outlook.Application("16.0.0.0");
-        public readonly ThisAddIn AddIn;
-
-        public SendFixture()
-        {
-            Server = new CloudServer.Server(DataFolder, 8093);
-            Server.Start();
-            AddIn = new ThisAddIn(new Factory(Application));
-            AddIn.OnStartup();
-            SettingWorker.Work.SettingData.UserName = "alice";
-            SettingWorker.Work.SettingData.UserPassword = "alice123";
-            ServerMgr.Mgr.Login(false);
-        }
-
-        public void Dispose()
-        {
-            AddIn.OnShutdown();
-            Server.Stop();
-        }
-    }
-
-    public class SendTests : IClassFixture<SendFixture>, IDisposable
-    {
-        private readonly SendFixture fixture_;
         private readonly UserModel um_;
-        private System.Windows.Forms.Timer timer_ = new System.Windows.Forms.Timer();
         private int prompts_;
-        private string button_;
-        private bool dontAskAgain_;
 
-        public SendTests(SendFixture fixture)
+        public SendTests(AddInFixture fixture)
+            : base(fixture)
         {
-            fixture_ = fixture;
-            Assert.True(SettingWorker.Work.IsLogin);
+            fixture.LogIn("alice", "alice123");
             um_ = SettingWorker.Work.UserModel;
             um_.AttachmentType = true;
             um_.AutoTransfer = false;
@@ -65,13 +35,6 @@ namespace Tests
             um_.FileType = false;
             um_.MinAttchmentSize = 0;
             um_.MaxAttchmentSize = -1;
-            timer_.Interval = 200;
-            timer_.Tick += Timer_Tick;
-        }
-
-        public void Dispose()
-        {
-            timer_.Dispose();
         }
 
         [Fact]
@@ -79,7 +42,7 @@ namespace Tests
         {
             Outlook.MailItem mail = NewMail("a.txt");
             mail.Send();
-            WaitFor(() => mail.Sent);
+            Ui.WaitFor(() => mail.Sent, "the mail to be sent");
 
             Assert.Equal(0, mail.Attachments.Count);
             Assert.Equal("content of a.txt", FetchLinks(mail).Single());
@@ -96,7 +59,7 @@ namespace Tests
             Answer(button, false);
             mail.Send();
             if (sent)
-                WaitFor(() => mail.Sent);
+                Ui.WaitFor(() => mail.Sent, "the mail to be sent");
 
             Assert.Equal(1, prompts_);
             Assert.Equal(sent, mail.Sent);
@@ -149,16 +112,9 @@ namespace Tests
             if (reason == "cloud off")
                 um_.AttachmentType = false;
             if (reason == "logged out")
-                SettingWorker.Work.IsLogin = false;
-            try
-            {
-                Answer("btnClose", false);
-                mail.Send();
-            }
-            finally
-            {
-                SettingWorker.Work.IsLogin = true;
-            }
+                fixture_.LogOut();
+            Answer("btnClose", false);
+            mail.Send();
 
             Assert.Equal(0, prompts_);
             Assert.True(mail.Sent);
@@ -175,10 +131,10 @@ namespace Tests
             Outlook.Attachment attachment = mail.Attachments.Add(NewFile("auto.txt"));
             EvritraAttachmentItem item = EvritraAttachments.Instance.FindAttachmentItem(mail.GetHashCode(), attachment);
             Assert.NotNull(item);
-            WaitFor(() => item.UploadState == UploadStates.Uploaded);
+            Ui.WaitFor(() => item.UploadState == UploadStates.Uploaded, "the automatic upload");
 
             mail.Send();
-            WaitFor(() => mail.Sent);
+            Ui.WaitFor(() => mail.Sent, "the mail to be sent");
             Assert.Equal("content of auto.txt", FetchLinks(mail).Single());
             Assert.Single(Directory.GetFiles(fixture_.DataFolder, "auto.txt", SearchOption.AllDirectories));
 
@@ -194,9 +150,10 @@ namespace Tests
         [InlineData(" .doc ,.xls ", "TABLE.XLS", false)]
         [InlineData(".doc,.xls", "notes.txt", true)]
         [InlineData(".doc", "README", true)]
+        [InlineData(null, "report.doc", true)]
         public void TheTypeFilterRejectsListedExtensionsInAnyCaseAndSpacing(string filter, string name, bool ok)
         {
-            um_.FileType = true;
+            um_.FileType = filter != null;
             um_.FileFilter = filter;
             Assert.Equal(ok, SettingWorker.Work.IsFileTypeFilterOk(name));
         }
@@ -225,11 +182,7 @@ namespace Tests
 
         private string NewFile(string name)
         {
-            string folder = Path.Combine(fixture_.DataFolder + "_files", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, name);
-            File.WriteAllText(path, "content of " + name);
-            return path;
+            return fixture_.NewFile(name, "content of " + name);
         }
 
         /// <summary>
@@ -237,32 +190,13 @@ namespace Tests
         /// </summary>
         private void Answer(string button, bool dontAskAgain)
         {
-            button_ = button;
-            dontAskAgain_ = dontAskAgain;
-            timer_.Start();
-        }
-
-        private void Timer_Tick(object sender, EventArgs e)
-        {
-            SendMailTipForm form = System.Windows.Forms.Application.OpenForms.OfType<SendMailTipForm>().FirstOrDefault();
-            if (form == null || !form.Visible)
-                return;
-            timer_.Stop();
-            prompts_++;
-            if (dontAskAgain_)
-                ((CheckBox)form.Controls.Find("cbShowTip", true)[0]).Checked = true;
-            ((Button)form.Controls.Find(button_, true)[0]).PerformClick();
-        }
-
-        private static void WaitFor(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!done() && DateTime.Now < end)
+            dialogs_.On<SendMailTipForm>(form =>
             {
-                System.Windows.Forms.Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            Assert.True(done());
+                prompts_++;
+                if (dontAskAgain)
+                    Ui.Field<CheckBox>(form, "cbShowTip").Checked = true;
+                Ui.Click(form, button);
+            });
         }
 
         private static string[] FetchLinks(Outlook.MailItem mail)
