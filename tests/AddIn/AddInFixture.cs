@@ -229,21 +229,6 @@ namespace Tests
             });
         }
 
-        /// <summary>
-        /// Answers the message box that a worker thread shows, and waits until it is gone, without
-        /// pumping this thread's messages: mono's X11 driver can hang (or fail to paint) when two
-        /// threads use their windows at once.
-        /// </summary>
-        public void AnswerWorkerMessageBox()
-        {
-            Form box = null;
-            Ui.WaitFor(() => (box = VisibleForms().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm" && form.InvokeRequired)) != null,
-                "a message box of a worker thread", 30, false);
-            Messages.Add(Ui.Field<string>(box, "msgbox_text"));
-            Post(box, () => box.DialogResult = DialogResult.OK);
-            Ui.WaitFor(() => !box.Visible, "the message box to close", 30, false);
-        }
-
         public void Dispose()
         {
             timer_.Dispose();

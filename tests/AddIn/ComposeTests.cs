@@ -136,7 +136,7 @@ namespace Tests
             using (FileStream stream = File.OpenWrite(tooLarge))
                 stream.SetLength(2L << 30);
             UploadProgressForm form = PickLocal(ribbon, false, tooLarge);
-            dialogs_.AnswerWorkerMessageBox();
+            Ui.WaitFor(() => dialogs_.Messages.Count == 1, "the error message");
             WaitForUpload(ribbon);
             Assert.Equal(new[] { "空间不足：文件大小超出剩余空间" }, dialogs_.Messages);
             Assert.False(form.Visible);
@@ -146,7 +146,7 @@ namespace Tests
             string folder = MailSavePathManager.Instance.FindMailSavePathByMailItemObj(mail).SaveToSkyPath;
             ServerMgr.Mgr.CreateFolder(folder + "/c.txt", string.Empty, string.Empty, string.Empty, "self", string.Empty, string.Empty);
             form = PickLocal(ribbon, false, fixture_.NewFile("c.txt", "c"));
-            dialogs_.AnswerWorkerMessageBox();
+            Ui.WaitFor(() => dialogs_.Messages.Count == 2, "the error message");
             WaitForUpload(ribbon);
             Assert.Equal("传输数据异常,请重试!", dialogs_.Messages.Last());
             Assert.False(form.Visible);

@@ -46,6 +46,12 @@ namespace MelbeNex
         private bool closeFormOnComplete_ = false;
         private volatile bool isCancel_ = false;
         private Thread thread_ = null;
+
+        /// <summary>
+        /// The thread that started the upload (the UI thread): the ribbon's callbacks run there,
+        /// since they show message boxes and set ribbon images.
+        /// </summary>
+        private SynchronizationContext context_ = null;
         private MailItem mailItem_ = null;
         private UploadProgressForm progressForm_ = null;
 
@@ -128,6 +134,7 @@ namespace MelbeNex
                 return;
 
             isCancel_ = false;
+            context_ = SynchronizationContext.Current;
             thread_ = new Thread(Work);
             thread_.IsBackground = true;
             thread_.Start();
@@ -247,7 +254,7 @@ namespace MelbeNex
                     if (ExistingForm != null)
                         ExistingForm.UpdateMainProgressBar(value);
                     if (UpdateRibbonProgress != null)
-                        UpdateRibbonProgress(value);
+                        OnStartThread(state => UpdateRibbonProgress(value));
 
                     lock (items_)
                     {
@@ -262,7 +269,7 @@ namespace MelbeNex
                 if (closeFormOnComplete_)
                     ShowProgressForm(false);
                 if (UploadComplete != null)
-                    UploadComplete();
+                    OnStartThread(state => UploadComplete());
             }
             catch (System.Exception ex)
             {
@@ -354,7 +361,15 @@ namespace MelbeNex
             uei.Code = code;
             uei.Response = strResponse;
             if (UploadError != null)
-                UploadError(uei);
+                OnStartThread(state => UploadError(uei));
+        }
+
+        private void OnStartThread(SendOrPostCallback callback)
+        {
+            if (context_ != null)
+                context_.Post(callback, null);
+            else
+                callback(null);
         }
     }
 }
