@@ -169,7 +169,9 @@ namespace OutlookHost
             bodyBox_.ScrollBars = ScrollBars.Both;
             bodyBox_.Dock = DockStyle.Fill;
             bodyBox_.Text = mail_.HTMLBody;
-            bodyBox_.TextChanged += delegate { mail_.HTMLBody = bodyBox_.Text; };
+            // only the user's edits go back to the mail: writing back the view's own refresh could
+            // undo a link that the add-in wrote meanwhile from its upload thread
+            bodyBox_.TextChanged += delegate { if (bodyBox_.Focused) mail_.HTMLBody = bodyBox_.Text; };
             Controls.Add(bodyBox_);
 
             attachmentList_.Dock = DockStyle.Bottom;

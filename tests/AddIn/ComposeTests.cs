@@ -29,13 +29,13 @@ namespace Tests
 
         #region jobs
         [Fact]
-        public void FromCloudListsTheTreeAndLinksTheChosenFile()
+        public void FromCloudListsTheTreeAndLinksTheChosenFileNumberedOnInTheMail()
         {
-            Outlook.MailItem upload = NewMail("云端");
-            PickLocal(Compose(upload), fixture_.NewFile("cloud.txt", "cloud content"));
-            string folder = MailSavePathManager.Instance.FindMailSavePathByMailItemObj(upload).SaveToSkyPath;
+            Outlook.MailItem mail = NewMail("云端");
+            LORibbonWriteMail ribbon = Compose(mail);
+            PickLocal(ribbon, fixture_.NewFile("cloud.txt", "cloud content"));
+            string folder = MailSavePathManager.Instance.FindMailSavePathByMailItemObj(mail).SaveToSkyPath;
 
-            Outlook.MailItem mail = NewMail("选择");
             dialogs_.On<CloudExplorerForm>(form =>
             {
                 TreeNode node = Ui.Field<TreeView>(form, "tvCloud").Nodes[0];
@@ -47,11 +47,12 @@ namespace Tests
                 node.Nodes.Cast<TreeNode>().Single(one => one.Text == "cloud.txt").Checked = true;
                 Ui.Click(form, "btnOK");
             });
-            Button(Compose(mail), "从网盘选择...").PerformClick();
+            Button(ribbon, "从网盘选择...").PerformClick();
+            PickLocal(ribbon, fixture_.NewFile("next.txt", "next"));
 
             List<string> links = Links(mail.HTMLBody);
-            Assert.Single(links);
-            Assert.Equal("cloud content", new WebClient().DownloadString(links[0]));
+            Assert.Equal(new[] { "cloud content", "cloud content", "next" }, links.Select(link => new WebClient().DownloadString(link)));
+            Assert.Equal(new[] { "1", "2", "3" }, Regex.Matches(mail.HTMLBody, "<p>([0-9]+)\\. <a").Cast<Match>().Select(match => match.Groups[1].Value));
         }
 
         [Fact]
@@ -260,18 +261,30 @@ namespace Tests
                 "the uploads of \"" + mail.Subject + "\"");
         }
 
+        /// <summary>
+        /// "新建文件夹" in the cloud explorer at its root: the name box opens empty, with 新建 disabled.
+        /// </summary>
         private DialogResult NewFolder(string name)
         {
-            NewFolderForm form = new NewFolderForm("/");
-            dialogs_.On<NewFolderForm>(dialog =>
+            DialogResult result = DialogResult.None;
+            dialogs_.On<CloudExplorerForm>(explorer =>
             {
-                dialog.Name = name;
-                Ui.Click(dialog, "btnNew");
-                dialog.WaitForCreateFolderCompelete();
-                if (dialog.DialogResult != DialogResult.OK)
-                    dialog.Close();
+                dialogs_.On<NewFolderForm>(dialog =>
+                {
+                    Assert.Equal(string.Empty, dialog.Name);
+                    Assert.False(Ui.Field<Button>(dialog, "btnNew").Enabled);
+                    dialog.Name = name;
+                    Ui.Click(dialog, "btnNew");
+                    dialog.WaitForCreateFolderCompelete();
+                    result = dialog.DialogResult;
+                    if (dialog.DialogResult != DialogResult.OK)
+                        dialog.Close();
+                });
+                Ui.Click(explorer, "btnNewFolder");
+                Ui.Click(explorer, "btnCancel");
             });
-            return form.ShowDialog();
+            new CloudExplorerForm(true).ShowDialog();
+            return result;
         }
 
         /// <summary>

@@ -42,7 +42,6 @@ namespace MelbeNex
         private ILogger logger_ = null;
         private List<UploadItem> items_ = new List<UploadItem>();
         private int newItemCount_ = 0;
-        private int shareIndex_ = 1;
         private bool closeFormOnComplete_ = false;
         private volatile bool isCancel_ = false;
         private Thread thread_ = null;
@@ -166,14 +165,17 @@ namespace MelbeNex
                 UploadCancel();
         }
 
+        /// <summary>
+        /// 分享链接的序号按邮件（其云附件目录CloudPath）连续编号，不随UploadWorker重新开始
+        /// </summary>
         public int GetShareIndex()
         {
-            return shareIndex_;
+            return MailSavePathManager.Instance.FindMailSavePathBySaveToSkyPath(CloudPath).ShareIndex;
         }
 
         public void ShareIndexIncrement()
         {
-            shareIndex_++;
+            MailSavePathManager.Instance.FindMailSavePathBySaveToSkyPath(CloudPath).ShareIndex++;
         }
 
         /// <summary>

@@ -109,6 +109,7 @@ namespace MelbeNex.Forms
 
                 NewFolderForm form = new NewFolderForm(((TreeNodeJson)node.Tag).Paths);
                 form.ParentNodeInfo = (TreeNodeJson)node.Tag;
+                form.Name = string.Empty;
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
                     LoadChildren(node);

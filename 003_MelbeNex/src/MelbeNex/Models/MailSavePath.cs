@@ -26,5 +26,10 @@ namespace MelbeNex.Models
         /// 上传是否已结束
         /// </summary>
         public bool UploadComplete { get; set; }
+
+        /// <summary>
+        /// 下一条分享链接的序号，一封邮件的链接连续编号
+        /// </summary>
+        public int ShareIndex { get; set; } = 1;
     }
 }

@@ -39,6 +39,17 @@ namespace MelbeNex.Models
             }
         }
 
+        /// <summary>
+        /// 根据云附件保存路径查找，没有则返回null
+        /// </summary>
+        public MailSavePath FindMailSavePathBySaveToSkyPath(string saveToSkyPath)
+        {
+            lock (lock_)
+            {
+                return mailSavePathList_.Find(item => item.SaveToSkyPath == saveToSkyPath);
+            }
+        }
+
         public void AddMailSavePath(MailSavePath mailSavePath)
         {
             lock (lock_)
