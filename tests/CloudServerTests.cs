@@ -66,6 +66,19 @@ namespace Tests
             Assert.StartsWith("S=", right.ParamS);
             Assert.Equal("1001", LDServerApi.Inst.UserID);
             Assert.Contains("示例公司", LDServerApi.Inst.GetAccountInfo().Response);
+            Assert.True(ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Tls12));
+
+            // a certificate server that answers with a web page fails the login, and throws nothing
+            LDServerApi.Inst.HostCertificate = LDServerApi.Inst.HostUrl + "language/set/";
+            LDServerApi.Inst.IsUsedCertificate = true;
+            try
+            {
+                Assert.Equal(ErrorCode.CertificationErrorJsonFail, Login("alice", "alice123").Code);
+            }
+            finally
+            {
+                LDServerApi.Inst.IsUsedCertificate = false;
+            }
         }
 
         [Fact]

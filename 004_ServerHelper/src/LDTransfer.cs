@@ -276,10 +276,11 @@ namespace ServerHelper
             UpdateUrl = string.Empty;
             HostCertificate = string.Empty;
             IsUsedCertificate = false;
+            PreviewType = string.Empty;
             Proxy = WebRequest.GetSystemWebProxy();
             this.bIsOpenWatermark = false;
             ServicePointManager.DefaultConnectionLimit = int.MaxValue;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls;
         }
 
         /// <summary>
@@ -372,15 +373,16 @@ namespace ServerHelper
         /// <returns>TransferResult Instance.</returns>
         public TransferResult Login(string strUserName, string strPassword, bool isWeb)
         {
+            string strSafeUserName = URLEncode(strUserName);
             string strSafePassword = URLEncode(strPassword);
 
             if (IsUsedCertificate)
             {
-                return LoginUseCertificate(strUserName, strSafePassword);
+                return LoginUseCertificate(strSafeUserName, strSafePassword);
             }
             else
             {
-                return LoginNormal(strUserName, strSafePassword, isWeb);
+                return LoginNormal(strSafeUserName, strSafePassword, isWeb);
             }
         }
 
@@ -607,7 +609,7 @@ namespace ServerHelper
             {
                 strJumpUrl = HostUrl;
 
-                strJumpUrl += string.Format(Url_WPS_PreView_Jump, strPath, UserID, getCookieS(), strPath, strCreator, strSize,strPath);
+                strJumpUrl += string.Format(Url_WPS_PreView_Jump, strNeid, UserID, getCookieS(), strPath, strCreator, strSize,strPath);
 
                 var strTempjumpurl = System.Text.Encoding.Default.GetBytes(strJumpUrl);
 
@@ -1271,7 +1273,7 @@ namespace ServerHelper
             string strParam = string.Empty;
             if (Common.Cfg.CurrentType != OutlookType.ShareOut)
             {  
-                strParam = string.Format(@"user_slug={0}&evritra_token={1}&currentTime={2}", strUserName, evritra_token, lVerifyTime);
+                strParam = string.Format(@"user_slug={0}&evritra_token={1}&currentTime={2}", URLEncode(strUserName), evritra_token, lVerifyTime);
             }
 
             TransferResult tr = SendInitCookiePostRequest(strUrl, strParam);
@@ -1312,7 +1314,7 @@ namespace ServerHelper
             string strParam = string.Empty;
             if (Common.Cfg.CurrentType != OutlookType.ShareOut)
             {
-                strParam = string.Format(@"user_slug={0}&evritra_token={1}&currentTime={2}&captcha={3}", strUserName, evritra_token, lVerifyTime, strLoginVerifyCode);
+                strParam = string.Format(@"user_slug={0}&evritra_token={1}&currentTime={2}&captcha={3}", URLEncode(strUserName), evritra_token, lVerifyTime, strLoginVerifyCode);
             }
 
             TransferResult tr = SendInitCookiePostRequest(strUrl, strParam);
@@ -1339,7 +1341,16 @@ namespace ServerHelper
             logger_.Debugs("********************登录tr.code:" + tr.Code.ToString());
 
             var json = new JavaScriptSerializer();
-            var model = json.Deserialize<CertificationErrorJson>(tr.Response);
+            CertificationErrorJson model = null;
+            try
+            {
+                model = json.Deserialize<CertificationErrorJson>(tr.Response);
+            }
+            catch (System.Exception ex)
+            {
+                logger_.Debugs(ex);
+                tr.Code = ErrorCode.CertificationErrorJsonFail;
+            }
 
             if (model != null)
             {

@@ -77,7 +77,7 @@ namespace ServerHelper
         /// <param name="nPriority"></param>
         /// <returns></returns>
         [DllImport(dllpath, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-        public static extern string NewUrlDownloadTask(string strGroupId, string strUrl, string strLocalPath, int nPriority);
+        public static extern IntPtr NewUrlDownloadTask(string strGroupId, string strUrl, string strLocalPath, int nPriority);
 
         /// <summary>
         /// 创建传输任务（异步）
@@ -108,7 +108,7 @@ namespace ServerHelper
         /// <param name="strTaskId"></param>
         /// <returns></returns>
         [DllImport(dllpath, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-        public static extern string GetChangedSubTaskIdList(string strTaskId);
+        public static extern IntPtr GetChangedSubTaskIdList(string strTaskId);
 
         /// <summary>
         /// 获取任务信息
@@ -159,7 +159,7 @@ namespace ServerHelper
         /// <param name="state"></param>
         /// <returns></returns>
         [DllImport(dllpath, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-        public static extern string GetTaskIdList(string strGroupId, TaskState state);
+        public static extern IntPtr GetTaskIdList(string strGroupId, TaskState state);
 
         /// <summary>
         /// 根据不同的 state 获取不同的任务数量
@@ -181,7 +181,7 @@ namespace ServerHelper
         /// <param name="nPageSize"></param>
         /// <returns></returns>
         [DllImport(dllpath, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-        public static extern string GetSubTaskIdList(string strTaskId, int nOffset, int nPageSize);
+        public static extern IntPtr GetSubTaskIdList(string strTaskId, int nOffset, int nPageSize);
 
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace ServerHelper
         /// <param name="strSubTaskId"></param>
         /// <returns></returns>
         [DllImport(dllpath, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-        public static extern string GetSubTaskInfo(string strTaskId, string strSubTaskId);
+        public static extern IntPtr GetSubTaskInfo(string strTaskId, string strSubTaskId);
 
 
         /// <summary>
@@ -336,6 +336,7 @@ namespace ServerHelper
 
             if (strGroupId != null)
             {
+                Marshal.FreeHGlobal(_strGroupId);
                 _strGroupId = Marshal.StringToHGlobalAuto(strGroupId);
             }
             if (strFileInfoJson != null)
@@ -343,14 +344,17 @@ namespace ServerHelper
                 
                 // The JSON is always written as UTF-16 to match the CharSet.Unicode on the NewTask
                 // import, whatever the Auto choice would be.
+                Marshal.FreeHGlobal(_strFileInfoJson);
                 _strFileInfoJson = Marshal.StringToHGlobalUni(strFileInfoJson);//MA08589
             }
             if (strLocalPath != null)
             {
+                Marshal.FreeHGlobal(_strLocalPath);
                 _strLocalPath = Marshal.StringToHGlobalAuto(strLocalPath);
             }
             if (strPassword != null)
             {
+                Marshal.FreeHGlobal(_strPassword);
                 _strPassword = Marshal.StringToHGlobalAuto(strPassword);
             }
             byte[] utf8 = Encoding.UTF8.GetBytes(strFileInfoJson);
@@ -359,6 +363,10 @@ namespace ServerHelper
             // Overload resolution picks the IntPtr extern because every string argument is already
             // a pointer, so this does not recurse into the managed wrapper.
             IntPtr strtaskId = LDTransferDllImport.NewTask(_strGroupId, _strFileInfoJson, _strLocalPath, bIsUpload, nPriority, _strPassword);
+            foreach (IntPtr p in new[] { _strGroupId, _strFileInfoJson, _strLocalPath, _strPassword })
+            {
+                Marshal.FreeHGlobal(p);
+            }
             // Reads up to the first null terminator. A zero pointer from the engine yields a null
             // task id.
             string taskId = Marshal.PtrToStringAuto(strtaskId);
@@ -376,6 +384,7 @@ namespace ServerHelper
             // marshaled by hand. A null group id becomes a zero pointer.
             IntPtr groupId = Marshal.StringToHGlobalAuto(strGroupId);
             IntPtr strchangedtask = LDTransferDllImport.GetChangedTaskIdList(groupId);
+            Marshal.FreeHGlobal(groupId);
             string changedtask = Marshal.PtrToStringAuto(strchangedtask);
             return changedtask;
         }
@@ -412,9 +421,9 @@ namespace ServerHelper
                 // is used. For example, "s=abc" gives "abc", and "s=a=b" gives "a" because Split
                 // cuts at every '='.
                 string str = paramS;
-                // With no '=' or a null paramS this throws before any SetParam call, so the catch
-                // below logs it and no parameter is set at all.
-                string paramString = str.Split('=')[1];
+                // With no '=' or a null paramS there is no symbol, and the other parameters are
+                // still set.
+                string paramString = (str != null && str.Contains("=")) ? str.Split('=')[1] : string.Empty;
 
                 // All values are marshaled up front. A null string becomes a zero pointer here,
                 // but the checks below keep such a pointer from being sent.
@@ -452,6 +461,10 @@ namespace ServerHelper
                     // The value sent for IPN_s_symbol is the part of paramS after '=', not the
                     // whole string.
                     LDTransferDllImport.SetParam(InitParamName.IPN_s_symbol, _symbol); //MA06861
+                }
+                foreach (IntPtr p in new[] { _serverHost, _dataServerHost, _strSessionId, _strLanguage, _dirPath, _symbol })
+                {
+                    Marshal.FreeHGlobal(p);
                 }
             }
             catch (Exception e)

@@ -61,6 +61,12 @@ namespace ServerHelper
 
         public TransferResult SendGetRequest(string strUrl, IWebProxy iwpProxy = null, string strParam = null, CookieMode cm = CookieMode.Used, int nTryTimes = 1)
         {
+            // A GET request can't carry a body, so its parameters go into the query string.
+            if (!string.IsNullOrEmpty(strParam))
+            {
+                strUrl += (strUrl.Contains('?') ? "&" : "?") + LDTransfer.EscapeSequence(strParam);
+                strParam = null;
+            }
             return SendRequest(strUrl, iwpProxy, strParam, cm, nTryTimes, "GET");
         }
 
@@ -136,8 +142,7 @@ namespace ServerHelper
                         if (!string.IsNullOrEmpty(strParam))
                         {
                             // The body is escaped first, and ContentLength is set from the UTF-8
-                            // byte count, not the character count. GET requests with parameters
-                            // also get a body written this way.
+                            // byte count, not the character count.
                             string param = LDTransfer.EscapeSequence(strParam);
                             byte[] byPostData = Encoding.UTF8.GetBytes(param);
 
@@ -167,14 +172,13 @@ namespace ServerHelper
                         {
                             try
                             {
-                                // If Set-Cookie is missing, IndexOf below throws; the catch logs
-                                // it and keeps the older cookie values, so the request still
-                                // counts as successful.
-                                strCookie_ = httpWRes.Headers[HttpResponseHeader.SetCookie];
-                                string strCookie_last = strCookie_;
-                                logger_.Debugs("*****************************Cookie:" + MaskSecret(strCookie_) + "**********************");
+                                // If Set-Cookie or the session name in it is missing, Substring
+                                // below throws; the catch logs it and keeps the older cookie
+                                // values, so the request still counts as successful.
+                                string strCookie_last = httpWRes.Headers[HttpResponseHeader.SetCookie];
+                                logger_.Debugs("*****************************Cookie:" + MaskSecret(strCookie_last) + "**********************");
                                 // 获取实际Cookie值
-                                strCookie_ = strCookie_.Substring(strCookie_.IndexOf(sessionId));
+                                strCookie_ = strCookie_last.Substring(strCookie_last.IndexOf(sessionId));
                                 logger_.Debugs("*****************************Cookie:" + MaskSecret(strCookie_) + "**********************");
                                 if (strCookie_.Contains("S="))
                                 {
@@ -306,6 +310,7 @@ namespace ServerHelper
                                     StreamReader read = new StreamReader(res.GetResponseStream(), Encoding.UTF8);
 
                                     tr.Response = read.ReadToEnd();
+                                    read.Close();
                                     if (!string.IsNullOrEmpty(tr.Response))
                                     {
                                         tr.ErrInfo = ParseJsonString(tr.Response, typeof(ErrorInfo));
