@@ -28,6 +28,7 @@ gcc -shared -fPIC -o build/liburlopen.so stubs/UrlOpen/urlopen.c -ldl || exit 1
 export XDG_CONFIG_HOME=$(mktemp -d)
 # the runner sits beside the tests, so that the add-in finds Config.xml in the application folder
 cp "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')"/xunit.runner.console/2.9.3/tools/net48/* tests/bin/Debug/
+rm -f build/results.xml
 LD_PRELOAD="$PWD/build/liburlopen.so" timeout -k 10 1200 mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/Tests.dll -noappdomain -parallel none -xml build/results.xml "$@"
 rc=$?
 passed=$(grep -o 'passed="[0-9]*"' build/results.xml 2>/dev/null | head -1 | tr -dc 0-9)

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using CommonHelper;
 using LDConfigure;
 using Xunit;
@@ -37,6 +39,26 @@ namespace Tests
         public void ToSizeStringPicksTheLargestWholeUnit(long size, string expected)
         {
             Assert.Equal(expected, Common.ToSizeString(size));
+        }
+
+        [Fact]
+        public void ALogThatCannotBeWrittenIsPassedOver()
+        {
+            // a folder in the main log's place makes every write to it fail
+            string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Evritra", "EvritraData", "OutlookLog", "log" + typeof(Logger).Assembly.GetName().Version + ".txt");
+            if (File.Exists(log))
+                File.Move(log, log + ".kept");
+            Directory.CreateDirectory(log);
+            try
+            {
+                LoggerManager.Instance.Create(TypeEnum.LogFile, "test").Debugs("a line");
+            }
+            finally
+            {
+                Directory.Delete(log);
+                if (File.Exists(log + ".kept"))
+                    File.Move(log + ".kept", log);
+            }
         }
 
         [Fact]

@@ -291,12 +291,11 @@ namespace CommonHelper
                     InitIconNameDictionary();
                 }
 
-                // Returns the same "_50" image name as GetFolderIcon despite the method name.
-                return (iconName_[tmpExt] + "_50.jpg");
+                return (iconName_[tmpExt] + "_16.jpg");
             }
             catch (Exception)
             {
-                return "other_50.jpg";
+                return "other_16.jpg";
             }
         }
 

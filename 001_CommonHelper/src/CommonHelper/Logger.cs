@@ -116,8 +116,8 @@ namespace CommonHelper
         
 
         /// <summary>
-        /// If writing fails, the catch logs the exception back through this same method, so a
-        /// persistent failure such as a locked file can recurse until the stack overflows.
+        /// If writing fails, the catch hands the exception to the trace listeners: logging it
+        /// back through this same method would recurse while the failure lasts.
         /// </summary>
         private void WriteStringToTxtFile(StringBuilder message)
         {
@@ -144,15 +144,14 @@ namespace CommonHelper
 
                     }
 
-                    // The writer is not disposed if WriteLine throws, leaving the handle open
-                    // until finalization.
-                    StreamWriter swFromFile = new System.IO.StreamWriter(logpath, true);
-                    swFromFile.WriteLine(message.ToString());
-                    swFromFile.Close();
+                    using (StreamWriter swFromFile = new System.IO.StreamWriter(logpath, true))
+                    {
+                        swFromFile.WriteLine(message.ToString());
+                    }
                 }
                 catch (Exception ex)
                 {
-                    this.Debugs(ex);
+                    System.Diagnostics.Trace.WriteLine(ex);
 
                 }
             }
@@ -181,9 +180,10 @@ namespace CommonHelper
 
                     }
 
-                    StreamWriter swFromFile = new System.IO.StreamWriter(path, true);
-                    swFromFile.WriteLine(message.ToString());
-                    swFromFile.Close();
+                    using (StreamWriter swFromFile = new System.IO.StreamWriter(path, true))
+                    {
+                        swFromFile.WriteLine(message.ToString());
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -215,9 +215,10 @@ namespace CommonHelper
 
                     }
 
-                    StreamWriter swFromFile = new System.IO.StreamWriter(path, true);
-                    swFromFile.WriteLine(message.ToString());
-                    swFromFile.Close();
+                    using (StreamWriter swFromFile = new System.IO.StreamWriter(path, true))
+                    {
+                        swFromFile.WriteLine(message.ToString());
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -133,12 +133,14 @@ namespace LDConfigure
 
                 // The default file sits next to the application base; a missing or malformed file
                 // is only logged, and the constructor defaults stay in place.
-                XmlReader reader = XmlReader.Create(strAppDir);
-                XmlDocument doc = new XmlDocument();
-                doc.Load(reader);
-                // Elements up to the failing one are already applied when ReadDoc throws partway,
-                // so settings can be partly updated.
-                ReadDoc(doc);  
+                using (XmlReader reader = XmlReader.Create(strAppDir))
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(reader);
+                    // Elements up to the failing one are already applied when ReadDoc throws partway,
+                    // so settings can be partly updated.
+                    ReadDoc(doc);  
+                }
             }
             catch (Exception exc)
             {
