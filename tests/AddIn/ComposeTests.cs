@@ -107,6 +107,10 @@ namespace Tests
             Assert.Equal(new[] { "small" }, Links(mail.HTMLBody).Select(link => new WebClient().DownloadString(link)));
 
             form = PickLocal(ribbon, false, BigFile("big2.bin"));
+            // a second local pick while the upload runs starts nothing
+            UploadWorker running = Ui.Field<UploadWorker>(ribbon, "workerUpload_");
+            PickLocal(ribbon, false, fixture_.NewFile("late.txt", "late"));
+            Assert.Same(running, Ui.Field<UploadWorker>(ribbon, "workerUpload_"));
             Ui.Click(form, "btnCancelAll");
             Assert.Equal(new[] { "你确定要取消当前任务吗？" }, dialogs_.Messages);
             Assert.True(MailSavePathManager.Instance.FindMailSavePathByMailItemObj(mail).UploadComplete);

@@ -83,6 +83,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ATypeFilterClearedBackToItsHintNoLongerApplies()
+        {
+            Login("alice", "alice123");
+            Work.SettingData.FileTypeFilter = ".doc";
+            Ui.Click(Work.SettingForm, "btnOK");
+            Assert.False(Work.IsFileTypeFilterOk("report.doc"));
+
+            // the emptied box shows its hint text again
+            Work.SettingForm.Show();
+            Work.SettingData.FileTypeFilter = "用逗号分开(例如:.doc,.xls)";
+            Ui.Click(Work.SettingForm, "btnOK");
+            Assert.True(Work.IsFileTypeFilterOk("report.doc"));
+        }
+
+        [Fact]
         public void LoginTabRefusesLogsInShowsUserInfoAndLogsOut()
         {
             Login("", "x");

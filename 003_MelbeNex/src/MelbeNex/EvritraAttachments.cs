@@ -162,10 +162,13 @@ namespace MelbeNex
 
                 EvritraAttachmentItem evritraAttachmentItem = null;
 
-                foreach (EvritraAttachmentItem item in EvritraAttachmentItemList)
+                lock (Instance.EvritraAttachmentItemList)
                 {
-                    if (item.OutlookAttachment == attachment)
-                    { evritraAttachmentItem = item; break; }
+                    foreach (EvritraAttachmentItem item in EvritraAttachmentItemList)
+                    {
+                        if (item.OutlookAttachment == attachment)
+                        { evritraAttachmentItem = item; break; }
+                    }
                 }
 
                 Logger.Debugs("FindAttachmentItem End...");

@@ -197,10 +197,13 @@ namespace MelbeNex
         {
             try
             {
-                // Each call makes a new Bitmap, and the previous image is not disposed here. new
+                // Each call makes a new Bitmap, and the previous image is disposed here: new
                 // Bitmap keeps the file open for as long as the bitmap lives.
                 Bitmap bmap = new Bitmap(path);
+                Image old = btnShowProgress.Image;
                 btnShowProgress.Image = bmap;
+                if (old != null)
+                    old.Dispose();
             }
             catch (Exception ex)
             {

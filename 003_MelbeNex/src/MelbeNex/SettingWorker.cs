@@ -262,6 +262,10 @@ namespace MelbeNex
         {
             bool isServerChanged = false;
 
+            // Without saved server settings, a new row is made from the form's values.
+            if (AdvSettingModel == null)
+                AdvSettingModel = new AdvancedSettingModel();
+
             // The address is stored with a trailing slash so later comparisons and saves see one
             // form.
             if (!SettingData.ServerAddress.EndsWith("/"))
@@ -317,7 +321,8 @@ namespace MelbeNex
             um.MinAttchmentSize = Index2Size(SettingData.SizeLimitIndex);
             um.SendMailTip = this.SettingData.IsSendQuery;
             // The hint text doubles as the "no filter" marker. Any other value turns the type
-            // filter on, and an emptied box is reset to the hint text before being saved.
+            // filter on, and an emptied box is reset to the hint text before being saved; the
+            // hint itself turns it off.
             if (SettingData.FileTypeFilter != "用逗号分开(例如:.doc,.xls)")
             {
                 um.FileType = true;
@@ -325,6 +330,11 @@ namespace MelbeNex
                 {
                     SettingData.FileTypeFilter = "用逗号分开(例如:.doc,.xls)";
                 }
+                um.FileFilter = this.SettingData.FileTypeFilter;
+            }
+            else
+            {
+                um.FileType = false;
                 um.FileFilter = this.SettingData.FileTypeFilter;
             }
             um.ValidTimeInt = this.SettingData.LinkIndateIndex;
@@ -415,7 +425,7 @@ namespace MelbeNex
                 UserModel = new UserModel();
 
             // This can stay null when no server settings are saved. IsPublicCloud and
-            // UpdateToAdvanceSettinModel check for that.
+            // UpdateToAdvanceSettinModel check for that, and ApplyServerSetting makes a new one.
             AdvSettingModel = SQLiteHelper.Instance.LastAdvancedSetting();
         }
 

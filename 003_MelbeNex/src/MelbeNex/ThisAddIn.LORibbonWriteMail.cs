@@ -233,6 +233,7 @@ namespace MelbeNex
                         workerUpload_.ShareIndexIncrement();
                     }
                 }
+                form.Dispose();
             }
             catch (System.Exception ex)
             {
@@ -247,13 +248,13 @@ namespace MelbeNex
             try
             {
                 Common.CloudType = "self";
-                // Reset creates a new UploadWorker. CloudPath and every callback below must
-                // therefore be set again on it before use.
-                Reset();
-
                 if (workerUpload_.IsWorking())
 
                     return;
+
+                // Reset creates a new UploadWorker. CloudPath and every callback below must
+                // therefore be set again on it before use.
+                Reset();
 
                 if (!SettingWorker.Work.CheckLogin())
                     return;
@@ -356,9 +357,9 @@ namespace MelbeNex
                     mailSavePath.MailItemObj = CurMailItem;
                     mailSavePath.SaveToSkyPath = path;
 
-                    // The cancel action is bound to the worker that exists now. If Reset later
-                    // replaces workerUpload_, the stored action still points at the older worker.
-                    mailSavePath.CancleTask = new System.Action(workerUpload_.Cancel);
+                    // The cancel action reads workerUpload_ when it runs, so it reaches the worker
+                    // that Reset made last.
+                    mailSavePath.CancleTask = new System.Action(() => workerUpload_.Cancel());
 
                     MailSavePathManager.Instance.AddMailSavePath(mailSavePath);
 
@@ -371,7 +372,7 @@ namespace MelbeNex
                     // An existing entry keeps the cancel action it was given first. Only a missing
                     // one is filled in.
                     if (mailSavePath.CancleTask == null)
-                        mailSavePath.CancleTask = new System.Action(workerUpload_.Cancel);
+                        mailSavePath.CancleTask = new System.Action(() => workerUpload_.Cancel());
                 }
             }
             catch (System.Exception ex)
@@ -390,7 +391,11 @@ namespace MelbeNex
             try
             {
                 Bitmap bmp = new Bitmap(path);
+                Image old = this.btnShowProgress.Image;
                 this.btnShowProgress.Image = bmp;
+                // The frame before keeps its file open until it is disposed.
+                if (old != null)
+                    old.Dispose();
             }
             catch (System.Exception ex)
             {

@@ -134,6 +134,9 @@ namespace MelbeNex.Forms
 
         private void btnNew_Click(object sender, EventArgs e)
         {
+            // A request still running is not sent again.
+            if (workCreateNewFolder_ != null && workCreateNewFolder_.IsBusy)
+                return;
             // The path is built from the root passed to the public constructor plus the typed
             // name. If the private constructor is used, the root stays string.Empty.
             string strFullPath = Common.CombineCloudPath(strRootPath_, Name);
@@ -224,10 +227,9 @@ namespace MelbeNex.Forms
                     try
                     {
                         ServerHelper.Structs.ErrorInfo eoj = jsonSerializer.Deserialize<ServerHelper.Structs.ErrorInfo>(response.Response);
-                        // For other codes, only this one server message is shown. Every other
-                        // failure closes nothing and shows nothing, so the dialog stays open for
-                        // another try.
-                        if (eoj.Message == "已有重名文件/文件夹存在")
+                        // For other codes, the server's message is shown, and the dialog stays
+                        // open for another try.
+                        if (!string.IsNullOrWhiteSpace(eoj.Message))
                             System.Windows.Forms.MessageBox.Show(eoj.Message, "提示");
                     }
                     catch (SystemException ex)

@@ -338,6 +338,8 @@ namespace MelbeNex.Forms
                 rbAuto.Checked = true;
             else if (Work.SettingData.IsManualProxy)
                 rbManual.Checked = true;
+            // The designer default raises no CheckedChanged, so the boxes are set here too.
+            ResetUserAndPasswordEnabled();
         }
 
         private void ResetUserAndPasswordEnabled()

@@ -9,7 +9,7 @@ namespace RalreRio.Win32.Struct
     {
         internal IntPtr hwndFrom;
 
-        internal int idFrom;
+        internal IntPtr idFrom;
 
         internal int code;
 
@@ -19,7 +19,7 @@ namespace RalreRio.Win32.Struct
         internal NMHDR(int flag)
         {
             this.hwndFrom = IntPtr.Zero;
-            this.idFrom = 0;
+            this.idFrom = IntPtr.Zero;
             this.code = 0;
         }
     }
