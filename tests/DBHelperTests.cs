@@ -1,4 +1,6 @@
 using System;
+using System.Data.SQLite;
+using System.IO;
 using DBHelper;
 using DBHelper.Model;
 using Xunit;
@@ -42,6 +44,13 @@ namespace Tests
             Assert.False(last.SendMailTip);
             Assert.False(last.SendMailType);
             Assert.Equal(3, last.ValidTimeInt);
+
+            // a failed statement is told apart from one that changes no row
+            SQLiteDBHelper helper = new SQLiteDBHelper(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db"));
+            helper.ExecuteNonQuery("CREATE TABLE T (K TEXT PRIMARY KEY)", null);
+            Assert.Equal(1, helper.ExecuteNonQuery("INSERT INTO T VALUES (@K)", new SQLiteParameter[] { new SQLiteParameter("@K", "a") }));
+            Assert.Equal(0, helper.ExecuteNonQuery("DELETE FROM T WHERE K = @K", new SQLiteParameter[] { new SQLiteParameter("@K", "b") }));
+            Assert.Equal(-1, helper.ExecuteNonQuery("INSERT INTO T VALUES (@K)", new SQLiteParameter[] { new SQLiteParameter("@K", "a") }));
         }
 
         [Fact]

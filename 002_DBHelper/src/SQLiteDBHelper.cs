@@ -32,7 +32,7 @@ namespace DBHelper
         /// 执行SQL语句返回影响行数
         /// </summary>
         /// <param name="sql">SQL语句</param>
-        /// <returns>影响行数</returns>
+        /// <returns>影响行数, 出错时为 -1</returns>
         public int ExecuteNonQuery(string sql, SQLiteParameter[] parameters)
         {
             int result = 0;
@@ -63,6 +63,7 @@ namespace DBHelper
                 catch (Exception ex)
                 {
                     Logger.Debugs(ex);
+                    result = -1;
                 }
             }
             return result;
@@ -84,10 +85,19 @@ namespace DBHelper
                 {
                     cmd.Parameters.AddRange(parameters);
                 }
-                conn.Open();
-                // CloseConnection ties the connection to the reader, so the caller must dispose
-                // the reader to close it. The lock ends here, before any row is read.
-                result = cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+                try
+                {
+                    conn.Open();
+                    // CloseConnection ties the connection to the reader, so the caller must dispose
+                    // the reader to close it. The lock ends here, before any row is read.
+                    result = cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+                }
+                catch
+                {
+                    cmd.Dispose();
+                    conn.Dispose();
+                    throw;
+                }
             }
             return result;
         }
