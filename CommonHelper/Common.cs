@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using Collections = System.Collections.Generic;
-using Message = System.Windows.Forms.MessageBox;
+using System.Collections.Generic;
 using System.Reflection;
 using LDConfigure;
 
-using CommonHelper;
 namespace CommonHelper
 {
     /// <summary>
@@ -69,7 +67,7 @@ namespace CommonHelper
 
         private static ILogger logger_ = LoggerManager.Instance.Create(TypeEnum.OutLook, "Common.cs");
 
-        private static Collections.Dictionary<string, string> iconName_ = null;
+        private static Dictionary<string, string> iconName_ = null;
 
         private static string evritraVersion_ = string.Empty;  // Outlook插件版本
 
@@ -176,23 +174,22 @@ namespace CommonHelper
         /// <returns>返回时-分-秒格式定义的字符串</returns>
         public static string GetTimespanString(TimeSpan time)
         {
-            TimeSpan ts = time;
             string strTime = string.Empty;
 
             // Over 99 days shows a placeholder so the day field never grows past two digits.
-            if (ts.Days > 99)
+            if (time.Days > 99)
             {
                 strTime = "--- --:--:--";
             }
-            else if (ts.Days > 0)
+            else if (time.Days > 0)
             {
                 // Example: 1 day 2 h 3 min 4 s gives "1天 02:03:04".
-                strTime = string.Format("{0}天 {1:00}:{2:00}:{3:00}", ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
+                strTime = string.Format("{0}天 {1:00}:{2:00}:{3:00}", time.Days, time.Hours, time.Minutes, time.Seconds);
             }
             else
             {
                 // Under a day Hours stays below 24, so this is always two-digit fields.
-                strTime = string.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+                strTime = string.Format("{0:00}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds);
             }
 
             return strTime;
@@ -210,7 +207,7 @@ namespace CommonHelper
 
             for (int i = 0; i < text.Length; i++)
             {
-                if (text[i] > (char)127)
+                if (text[i] > 127)
                 {
                     intLength += 2;
                 }
@@ -351,27 +348,26 @@ namespace CommonHelper
         {
             // 1099511627776 is 1024^4, one TB. Each step truncates to int, so a unit is used only
             // once the value reaches at least 1 of it.
-            double gs = size / 1099511627776;
-            if ((int)gs > 0)
+            double tb = size / 1099511627776;
+            if ((int)tb > 0)
             {
-                return gs.ToString("0.00") + " TB";
+                return tb.ToString("0.00") + " TB";
             }
-            // Despite the variable names each tier is one unit up: this divides by 1024^3 and
-            // reports GB. Example: 1610612736 bytes gives "1.50 GB".
-            double mb = size / (1024 * 1024 * 1024);
+            // Example: 1610612736 bytes gives "1.50 GB".
+            double gb = size / (1024 * 1024 * 1024);
+            if ((int)gb > 0)
+            {
+                return gb.ToString("0.00") + " GB";
+            }
+            double mb = size / (1024 * 1024);
             if ((int)mb > 0)
             {
-                return mb.ToString("0.00") + " GB";
+                return mb.ToString("0.00") + " MB";
             }
-            double kb = size / (1024 * 1024);
+            double kb = size / 1024;
             if ((int)kb > 0)
             {
-                return kb.ToString("0.00") + " MB";
-            }
-            double b = size / 1024;
-            if ((int)b > 0)
-            {
-                return b.ToString("0.00") + " KB";
+                return kb.ToString("0.00") + " KB";
             }
             // Values under 1 KB, including zero and negatives, print as bytes with two decimals.
             return size.ToString("0.00") + " B";
@@ -414,10 +410,10 @@ namespace CommonHelper
                 {
                     // A non-numeric part throws, is logged, and is treated as not newer.
                     var cur = int.Parse(curArray[i]);
-                    var temp = int.Parse(newArray[i]);
-                    if (cur != temp)
+                    var newPart = int.Parse(newArray[i]);
+                    if (cur != newPart)
                     {
-                        return (temp > cur);
+                        return (newPart > cur);
                     }
                 }
             }
@@ -434,7 +430,7 @@ namespace CommonHelper
         /// <summary>
         /// 判断字符串是否包含于列表中,忽略大小写
         /// </summary>
-        public static bool IsInListNocase(string str, Collections.List<string> lst)
+        public static bool IsInListNocase(string str, List<string> lst)
         {
             if (lst == null || lst.Count <= 0)
             {
@@ -469,7 +465,7 @@ namespace CommonHelper
         private static void InitIconNameDictionary()
         {
             // Add throws on a duplicate key, so every extension must appear once in this list.
-            iconName_ = new Collections.Dictionary<string, string>();
+            iconName_ = new Dictionary<string, string>();
 
             iconName_.Add("doc", "word");
             iconName_.Add("docx", "word");

@@ -1,5 +1,3 @@
-using Message = System.Windows.Forms.MessageBox;
-
 namespace CommonHelper
 {
     /// <summary>

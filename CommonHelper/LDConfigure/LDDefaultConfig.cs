@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using CommonHelper;
-using Message = System.Windows.Forms.MessageBox;
 
 namespace LDConfigure
 {
