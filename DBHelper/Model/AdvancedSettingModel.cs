@@ -14,7 +14,7 @@ namespace DBHelper.Model
         public AdvancedSettingModel()
         {
             ID = 1;
-            ProxyMethod = ProxyMethodType.Auto;
+            ProxyMethod = ProxyMethodType.AutoProxy;
             ProxyInternet = ProxyInternetType.HTTP;
             ProxyAddress = "";
             // The port is kept as text, with "0" as the default.
@@ -62,25 +62,22 @@ namespace DBHelper.Model
         }
 
         /// <summary>
-        /// NoUse is 0, so Auto is 1 and Manual is 2.
+        /// NoProxy is 0, so AutoProxy is 1 and ManualProxy is 2.
         /// </summary>
         public enum ProxyMethodType
         {
             /// <summary>
             /// 不使用
             /// </summary>
-            NoUse = 0,
+            NoProxy = 0,
             /// <summary>
             /// 自动检测
             /// </summary>
-            Auto,
+            AutoProxy,
             /// <summary>
             /// 使用代理服务器
             /// </summary>
-            Manual,
-            NoProxy = NoUse,
-            AutoProxy = Auto,
-            ManualProxy = Manual
+            ManualProxy
         }
         public enum ProxyInternetType
         {
