@@ -1,5 +1,5 @@
 // Stands in for the cloud storage server that the add-in talks to through LDTransfer and Transfer
-// (004_ServerHelper): HTTP on 127.0.0.1, users from users.json, settings from settings.json, files
+// (ServerHelper): HTTP on 127.0.0.1, users from users.json, settings from settings.json, files
 // under <dataFolder>/storage/<user>/, sessions in memory (cookie X-EVRITRA-SESS-ID and S).
 // This file: listener, request log, users, sessions, storage paths and JSON answers.
 using System;
