@@ -95,8 +95,8 @@ namespace ServerHelper
         private const string SubUrl_GetJumpUrlTime_First = "/api/server/jump?type=0";
         private const string SubUrl_GetJumpUrlTime_Seconde = "/api/server/jump?type=1&url={0}&at_k={1}&X-EVRITRA-SESS-ID={2}&S={3}&language=zh";
 
-        private const string ParamFormat_GetWaterMark = "/system/getWaterMark";
-        private const string ParamFormat_GetLinkDownWaterMark = "/config/get?config_type=0&name=is_open_watermark";
+        private const string SubUrl_GetWaterMark = "/system/getWaterMark";
+        private const string SubUrl_GetLinkDownWaterMark = "/config/get?config_type=0&name=is_open_watermark";
 
 
         private const string Url_AudioVideo_PreView_Jump = @"view/preview/preview_multimedia.html?path={0}&rev={1}&path_type=self&from=&neid={2}&fileType={3}";
@@ -107,7 +107,7 @@ namespace ServerHelper
         private const string Url_DWG_PreView_Jump = @"view/preview/preview_cad.html?neid={0}&uid={1}&S={2}&name={3}&custom_preview_type=evritraDocs_owa&path_type=self&from=&domainusers=false&filetype=dwg&bgcolor=157BF8&color=2F332F&delivery_safe_switch=true&rev={4}&creator={5}&size={6}";
         private const string Url_WPS_PreView_Jump = @"view/preview/preview_owa.html?neid={0}&uid={1}&S={2}&name={3}&custom_preview_type=sharepoint_owa&path_type=self&from=&domainusers=false&filetype=wps&bgcolor=16bcb4&color=2F332F&delivery_safe_switch=true&creator={4}&size={5}&path={6}";
 
-        string strRandom;
+        string strTimestamp;
         /// <summary>
         ///  Logger.
         /// </summary>
@@ -235,16 +235,16 @@ namespace ServerHelper
         }
 
         /// <summary>
-        /// strRandom.
+        /// Seconds since 1970-01-01.
         /// </summary>
-        public string StrRandom
+        public string StrTimestamp
         {
             get
             {
                 DateTime dt = new DateTime(1970, 1, 1);
                 TimeSpan ts = DateTime.Now.Subtract(dt);
-                strRandom = Convert.ToInt64(ts.TotalSeconds).ToString();
-                return strRandom;
+                strTimestamp = Convert.ToInt64(ts.TotalSeconds).ToString();
+                return strTimestamp;
             }
             set { }
         }
@@ -388,7 +388,7 @@ namespace ServerHelper
 
         public TransferResult LoginGetVerifyCode(string strUserName, string strLoginAuthType)
         {
-            return LoginVerifyCode(strUserName, strLoginAuthType);
+            return LoginSendVerifyCode(strUserName, strLoginAuthType);
         }
 
         public TransferResult LoginWithVerifyCode(string strUserName, string strLoginVerifyCode)
@@ -789,14 +789,14 @@ namespace ServerHelper
         /// <returns>TransferResult Instance.</returns>
         public TransferResult GetWaterMark()
         {
-            string strUrl = HostUrl + "v2" + ParamFormat_GetWaterMark;
+            string strUrl = HostUrl + "v2" + SubUrl_GetWaterMark;
             return SendUseCookieGetRequest(strUrl, null);
 
         }
 
         public TransferResult GetLinkDownWaterMark()
         {
-            string strUrl = HostUrl + "v2" + ParamFormat_GetLinkDownWaterMark;
+            string strUrl = HostUrl + "v2" + SubUrl_GetLinkDownWaterMark;
 
             return SendUseCookieGetRequest(strUrl, null);
         }
@@ -1265,7 +1265,7 @@ namespace ServerHelper
         /// </summary>
         /// <param name="strUserName">User name.</param>
         /// <returns>TransferResult Instance.</returns>
-        private TransferResult LoginVerifyCode(string strUserName, string strLoginAuthType)
+        private TransferResult LoginSendVerifyCode(string strUserName, string strLoginAuthType)
         {
             string strUrl = HostUrl + Version + SubUrl_Login_Second_Auth;
             strUrl = strUrl + "?" + string.Format(@"S={0}&account_id={1}&uid={2}", getCookieS(), AccountID, UserID);
@@ -1496,13 +1496,13 @@ namespace ServerHelper
             json.Serialize(objSBoxFileInfo, stringBuilder);
             string strFileInfo = stringBuilder.ToString();
 
-            string test1 = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(strFileInfo));
+            string strFileInfoUtf8 = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(strFileInfo));
 
 
             logger_.Debugs("*********************  TaskGroupId:MelbeNex**********************");
             logger_.Debugs("*********************  strPath:" + strPath + "**********************");
-            string taskId = taskmgr_.NewTask(TaskGroupId, test1, strPath, 1, 3, "");
-            logger_.Debugs("*********************  strFileInfo:" + test1);
+            string taskId = taskmgr_.NewTask(TaskGroupId, strFileInfoUtf8, strPath, 1, 3, "");
+            logger_.Debugs("*********************  strFileInfo:" + strFileInfoUtf8);
             logger_.Debugs("*********************  taskID:" + taskId);
             return taskId;
         }

@@ -178,7 +178,7 @@ namespace ServerHelper
                                 string strCookie_last = httpWRes.Headers[HttpResponseHeader.SetCookie];
                                 logger_.Debugs("*****************************Cookie:" + MaskSecret(strCookie_last) + "**********************");
                                 // 获取实际Cookie值
-                                strCookie_ = strCookie_last.Substring(strCookie_last.IndexOf(sessionId));
+                                strCookie_ = strCookie_last.Substring(strCookie_last.IndexOf(sessionCookieName));
                                 logger_.Debugs("*****************************Cookie:" + MaskSecret(strCookie_) + "**********************");
                                 if (strCookie_.Contains("S="))
                                 {
@@ -190,17 +190,17 @@ namespace ServerHelper
                                 // "X-EVRITRA-SESS-ID=ab12; Path=/" becomes
                                 // "X-EVRITRA-SESS-ID=ab12".
                                 strCookie_ = strCookie_.Split(';')[0];
-                                // The name is 19 characters, so pos <= 1 means the value after "="
-                                // is at most one character long. In that case the raw header is
+                                // pos is the length of the value after "=", so pos <= 1 means the
+                                // value is at most one character long. In that case the raw header is
                                 // searched for another occurrence of the name.
-                                int pos = strCookie_.Length - sessionId.Length;
+                                int pos = strCookie_.Length - sessionCookieName.Length;
                                 // cookie搜索没找到
                                 if (pos <= 1)
                                 {
                                     string[] cookiearray = strCookie_last.Split(';');
                                     foreach (string item in cookiearray)
                                     {
-                                        int index = item.IndexOf(sessionId);
+                                        int index = item.IndexOf(sessionCookieName);
                                         if (index >= 0)
                                         {
                                             string temp = item.Substring(index);
@@ -428,6 +428,6 @@ namespace ServerHelper
         /// The cookie name searched in Set-Cookie; it is also the prefix length used for the pos
         /// check.
         /// </summary>
-        private string sessionId = "X-EVRITRA-SESS-ID=";
+        private string sessionCookieName = "X-EVRITRA-SESS-ID=";
     }
 }
