@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography.X509Certificates;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -459,9 +458,7 @@ namespace ServerHelper
 
                 strJumpUrl += string.Format(Url_AudioVideo_PreView_Jump, strPath, strRev, strNeid, strFileType);
 
-                var strTempjumpurl = System.Text.Encoding.Default.GetBytes(strJumpUrl);
-
-                string strJmpUrl = Convert.ToBase64String(strTempjumpurl);
+                string strJmpUrl = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(strJumpUrl));
 
                 var json = new JavaScriptSerializer();
                 var models = json.Deserialize<ResponseJumpUrlTime>(tr.Response);
@@ -473,8 +470,7 @@ namespace ServerHelper
                     return string.Empty;
                 }
 
-                string key = string.Empty;
-                key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
+                string key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
 
                 string at_k = string.Format(@"{0}_{1}", models.t_k, FormsAuthentication.HashPasswordForStoringInConfigFile(key, "MD5").ToLower());
 
@@ -511,9 +507,7 @@ namespace ServerHelper
 
                 strJumpUrl = HostUrl + string.Format(Url_Other_PreView_Jump, strPath, strNeid, strRev, AccountID, UserID, strSize, bLocked, strJumpUrl);
 
-                var strTempjumpurl = System.Text.Encoding.Default.GetBytes(strJumpUrl);
-
-                string strJmpUrl = Convert.ToBase64String(strTempjumpurl);
+                string strJmpUrl = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(strJumpUrl));
 
                 var json = new JavaScriptSerializer();
                 var models = json.Deserialize<ResponseJumpUrlTime>(tr.Response);
@@ -525,8 +519,7 @@ namespace ServerHelper
                     return string.Empty;
                 }
 
-                string key = string.Empty;
-                key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
+                string key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
 
                 string at_k = string.Format(@"{0}_{1}", models.t_k, FormsAuthentication.HashPasswordForStoringInConfigFile(key, "MD5").ToLower());
 
@@ -561,9 +554,7 @@ namespace ServerHelper
 
                 strJumpUrl += string.Format(Url_DWG_PreView_Jump, strNeid, UserID, getCookieS(), strPath, strRev,strCreator,strSize);
 
-                var strTempjumpurl = System.Text.Encoding.Default.GetBytes(strJumpUrl);
-
-                string strJmpUrl = Convert.ToBase64String(strTempjumpurl);
+                string strJmpUrl = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(strJumpUrl));
 
                 var json = new JavaScriptSerializer();
                 var models = json.Deserialize<ResponseJumpUrlTime>(tr.Response);
@@ -575,8 +566,7 @@ namespace ServerHelper
                     return string.Empty;
                 }
 
-                string key = string.Empty;
-                key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
+                string key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
 
                 string at_k = string.Format(@"{0}_{1}", models.t_k, FormsAuthentication.HashPasswordForStoringInConfigFile(key, "MD5").ToLower());
 
@@ -611,9 +601,7 @@ namespace ServerHelper
 
                 strJumpUrl += string.Format(Url_WPS_PreView_Jump, strNeid, UserID, getCookieS(), strPath, strCreator, strSize,strPath);
 
-                var strTempjumpurl = System.Text.Encoding.Default.GetBytes(strJumpUrl);
-
-                string strJmpUrl = Convert.ToBase64String(strTempjumpurl);
+                string strJmpUrl = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(strJumpUrl));
 
                 var json = new JavaScriptSerializer();
                 var models = json.Deserialize<ResponseJumpUrlTime>(tr.Response);
@@ -625,8 +613,7 @@ namespace ServerHelper
                     return string.Empty;
                 }
 
-                string key = string.Empty;
-                key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
+                string key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
 
                 string at_k = string.Format(@"{0}_{1}", models.t_k, FormsAuthentication.HashPasswordForStoringInConfigFile(key, "MD5").ToLower());
 
@@ -658,9 +645,7 @@ namespace ServerHelper
             {
                 strJumpUrl = HostUrl + "language/set/cn";
 
-                var strTempjumpurl = System.Text.Encoding.Default.GetBytes(strJumpUrl);
-
-                string strJmpUrl = Convert.ToBase64String(strTempjumpurl);
+                string strJmpUrl = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(strJumpUrl));
 
                 var json = new JavaScriptSerializer();
                 var models = json.Deserialize<ResponseJumpUrlTime>(tr.Response);
@@ -672,8 +657,7 @@ namespace ServerHelper
                     return string.Empty;
                 }
 
-                string key = string.Empty;
-                key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
+                string key = string.Format(@"{0}_{1}_{2}_lenovodata", models.t_k, GetSessionId(), UserID);
 
                 string at_k = string.Format(@"{0}_{1}", models.t_k, FormsAuthentication.HashPasswordForStoringInConfigFile(key, "MD5").ToLower());
 
@@ -698,7 +682,7 @@ namespace ServerHelper
         /// 
         public TransferResult GetJumpUrlTime()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetJumpUrlTime_First;
+            string strUrl = HostUrl + Version + SubUrl_GetJumpUrlTime_First;
 
             return SendUseCookiePostRequest(strUrl, null);
         }
@@ -709,7 +693,7 @@ namespace ServerHelper
         /// <returns>TransferResult Instance.</returns>
         public TransferResult GetAccountInfo()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetAccountInfo;
+            string strUrl = HostUrl + Version + SubUrl_GetAccountInfo;
             return SendUseCookieGetRequest(strUrl, null, 2);
         }
 
@@ -719,7 +703,7 @@ namespace ServerHelper
         /// <returns>TransferResult Instance.</returns>
         public TransferResult GetUserInfo()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetUserInfo;
+            string strUrl = HostUrl + Version + SubUrl_GetUserInfo;
             TransferResult tr = SendUseCookieGetRequest(strUrl, null, 2);
             if (ErrorCode.Success == tr.Code)
             {
@@ -741,7 +725,7 @@ namespace ServerHelper
         /// </summary>
         public void GetServerInfo()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetServerInfo;
+            string strUrl = HostUrl + Version + SubUrl_GetServerInfo;
             TransferResult tr = SendUseCookieGetRequest(strUrl, null, 2);
 
             if (ErrorCode.Success == tr.Code)
@@ -760,7 +744,7 @@ namespace ServerHelper
                         else if(info.Name == "is_open_watermark")
                         {
                             string strIsOpen = info.Value.ToLower();
-                            bIsOpenWatermark = (strIsOpen.CompareTo("true") == 0) ? true : false;
+                            bIsOpenWatermark = strIsOpen.CompareTo("true") == 0;
                         }
                     }
                 }
@@ -789,18 +773,18 @@ namespace ServerHelper
         /// <returns>TransferResult Instance.</returns>
         public TransferResult GetWaterMark()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetWaterMark;
+            string strUrl = HostUrl + Version + SubUrl_GetWaterMark;
             return SendUseCookieGetRequest(strUrl, null);
 
         }
 
         public TransferResult GetLinkDownWaterMark()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetLinkDownWaterMark;
+            string strUrl = HostUrl + Version + SubUrl_GetLinkDownWaterMark;
 
             return SendUseCookieGetRequest(strUrl, null);
         }
-        #endregion WaterMask
+        #endregion WaterMark
 
         #region Link
 
@@ -970,8 +954,7 @@ namespace ServerHelper
             string strOrderby = "name";
             string strDesc = "desc";
             string strRandom = Guid.NewGuid().ToString();
-            string strParam = string.Empty;
-            strParam = HostUrl; 
+            string strParam = HostUrl;
             string strNsid = "";
             if(!string.IsNullOrEmpty(nsid))
             {
@@ -986,7 +969,7 @@ namespace ServerHelper
             if (type == "share_out")
             {
 
-                strParam += "v2/metadata/databox{0}?path_type={1}&include_deleted={2}&limit={3}&offset={4}&content_type={5}&orderby={6}&sort={7}&prefix_neid={8}";
+                strParam += Version + ShareOutSubUrl_GetFolderChildren;
                 strParam += strNsid;
                 strParam += strNeid;
                 strParam += strRandom;
@@ -996,7 +979,7 @@ namespace ServerHelper
             }
             else if (type == "share_in")
             {
-                strParam += "v2/metadata/databox{0}?path_type={1}&include_deleted={2}&limit={3}&offset={4}&content_type={5}&orderby={6}&sort={7}&from={8}&prefix_neid={9}";
+                strParam += Version + ShareInSubUrl_GetFolderChildren;
                 strParam += strNsid;
                 strParam += strNeid;
                 strParam += strRandom;
@@ -1004,7 +987,7 @@ namespace ServerHelper
             }
             else
             {
-                strParam += "v2/metadata/databox{0}?path_type={1}&include_deleted={2}&limit={3}&offset={4}&content_type={5}&orderby={6}&sort={7}";
+                strParam += Version + SubUrl_GetFolderChildren;
                 strParam += strNsid;
                 strParam += strNeid;
                 strParam += strRandom;
@@ -1076,11 +1059,7 @@ namespace ServerHelper
         /// <returns>TransferResult Instance.</returns>
         public TransferResult UploadAuth(string strCloudPath, long lSize, string strPrefixNeid, string strNeid, string strFrom, string strNsid="")
         {
-            string strParamUrl = SubUrl_UploadAuth;
-
-            strParamUrl = string.Format(strParamUrl, URLEncode(strCloudPath), lSize, CommonHelper.Common.CloudType, strFrom, strNeid, strPrefixNeid, strNsid);
-
-            strParamUrl = HostUrl + Version + strParamUrl;
+            string strParamUrl = HostUrl + Version + string.Format(SubUrl_UploadAuth, URLEncode(strCloudPath), lSize, CommonHelper.Common.CloudType, strFrom, strNeid, strPrefixNeid, strNsid);
 
             return SendUseCookieGetRequest(strParamUrl, null, 2);
         }
@@ -1136,8 +1115,7 @@ namespace ServerHelper
             {
                 if(id != null && id != "")
                 {
-                    string strId = id;
-                    string strTask = taskmgr_.GetTaskInfo(strId);
+                    string strTask = taskmgr_.GetTaskInfo(id);
 
                     var json = new JavaScriptSerializer();
                     var models = json.Deserialize<TaskInfo>(strTask);
@@ -1178,18 +1156,12 @@ namespace ServerHelper
         /// </summary>
         public TransferResult GetEnableJumpWeb()
         {
-            string tempAdress = HostUrl + @"v2/account/security/restrict/web/status";
-            string postData = string.Empty;
-            TransferResult tr = SendUseCookieGetRequest(tempAdress, postData);
-            return tr;
+            return SendUseCookieGetRequest(HostUrl + Version + SubUrl_GetEnableWeb, string.Empty);
         }
 
         public TransferResult GetRsaPublicKey()
         {
-            string tempAdress = HostUrl + @"v2/system/get_publickey";
-            string postData = string.Empty;
-            TransferResult tr = SendUseCookieGetRequest(tempAdress, postData);
-            return tr;
+            return SendUseCookieGetRequest(HostUrl + Version + SubUrl_Rsa_Public_key, string.Empty);
         }
         #endregion Interface
 
@@ -1423,7 +1395,7 @@ namespace ServerHelper
         /// </summary>
         private void GetHostContentUrl()
         {
-            string strUrl = HostUrl + "v2" + SubUrl_GetHostContent;
+            string strUrl = HostUrl + Version + SubUrl_GetHostContent;
             TransferResult tr = SendUseCookieGetRequest(strUrl, null, 2);
             if (ErrorCode.Success == tr.Code)
             {

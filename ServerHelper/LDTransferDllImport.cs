@@ -357,9 +357,6 @@ namespace ServerHelper
                 Marshal.FreeHGlobal(_strPassword);
                 _strPassword = Marshal.StringToHGlobalAuto(strPassword);
             }
-            byte[] utf8 = Encoding.UTF8.GetBytes(strFileInfoJson);
-            string fileInfoJsonUTF = Encoding.UTF8.GetString(utf8);
-
             // Overload resolution picks the IntPtr extern because every string argument is already
             // a pointer, so this does not recurse into the managed wrapper.
             IntPtr strtaskId = LDTransferDllImport.NewTask(_strGroupId, _strFileInfoJson, _strLocalPath, bIsUpload, nPriority, _strPassword);
@@ -369,8 +366,7 @@ namespace ServerHelper
             }
             // Reads up to the first null terminator. A zero pointer from the engine yields a null
             // task id.
-            string taskId = Marshal.PtrToStringAuto(strtaskId);
-            return taskId;
+            return Marshal.PtrToStringAuto(strtaskId);
         }
 
         /// <summary>
@@ -385,8 +381,7 @@ namespace ServerHelper
             IntPtr groupId = Marshal.StringToHGlobalAuto(strGroupId);
             IntPtr strchangedtask = LDTransferDllImport.GetChangedTaskIdList(groupId);
             Marshal.FreeHGlobal(groupId);
-            string changedtask = Marshal.PtrToStringAuto(strchangedtask);
-            return changedtask;
+            return Marshal.PtrToStringAuto(strchangedtask);
         }
 
         /// <summary>
@@ -399,8 +394,7 @@ namespace ServerHelper
             // Unlike LDGetChangedTaskIdList, the id is passed as a string and marshaled by the
             // runtime. Only the returned pointer is converted by hand.
             IntPtr strtaskinfo = LDTransferDllImport.GetTaskInfo(taskId);
-            string taskinfo = Marshal.PtrToStringAuto(strtaskinfo);
-            return taskinfo;
+            return Marshal.PtrToStringAuto(strtaskinfo);
         }
 
         /// <summary>
@@ -420,10 +414,9 @@ namespace ServerHelper
                 // paramS is expected in "name=value" form, and only the text after the first '='
                 // is used. For example, "s=abc" gives "abc", and "s=a=b" gives "a" because Split
                 // cuts at every '='.
-                string str = paramS;
                 // With no '=' or a null paramS there is no symbol, and the other parameters are
                 // still set.
-                string paramString = (str != null && str.Contains("=")) ? str.Split('=')[1] : string.Empty;
+                string paramString = (paramS != null && paramS.Contains("=")) ? paramS.Split('=')[1] : string.Empty;
 
                 // All values are marshaled up front. A null string becomes a zero pointer here,
                 // but the checks below keep such a pointer from being sent.

@@ -341,7 +341,7 @@ namespace ServerHelper
                             WebProxy proxy = iwpProxy as WebProxy;
                             if (proxy != null)
                             {
-                                proxyUrl = string.Format("{0}", proxy.Address.OriginalString);
+                                proxyUrl = proxy.Address.OriginalString;
                             }
                         }
                         logger_.Debugs(string.Format("Url:{0}, Param:{1}, CookieMode:{2}, SID:{3}, Proxy:{4}", strUrl, MaskSecret(strParam), cm.ToString(), MaskSecret(strCookie_), proxyUrl));

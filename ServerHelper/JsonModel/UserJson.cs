@@ -44,7 +44,7 @@ namespace ServerHelper.JsonModel
                 }
                 else
                 {
-                    Logger.Debugs("account_id is " + value.ToString());
+                    Logger.Debugs("account_id is " + value);
                 }
                 account_id = value;
             }
