@@ -45,10 +45,6 @@ namespace MelbeNex
         #region 委托
 
         /// <summary>
-        /// 改变Storybord球体显示隐藏状态
-        /// </summary>
-        delegate void ChangeStoryboardDelegate(bool bShow);
-        /// <summary>
         /// 改变进度图片委托
         /// </summary>
         delegate void SetImageMapDelegate(string path);
@@ -170,20 +166,14 @@ namespace MelbeNex
         /// </summary>
         public void StartStoryboard()
         {
-            // Delegate
-            ChangeStoryboardDelegate d = new ChangeStoryboardDelegate(this.ChangeStoryboard);
-            // Invoke runs ChangeStoryboard synchronously on the caller's thread. No thread
-            // marshalling takes place.
-            d.Invoke(true);
+            ChangeStoryboard(true);
         }
         /// <summary>
         /// 停止Storyboard
         /// </summary>
         public void StopStoryboard()
         {
-            // Delegate
-            ChangeStoryboardDelegate d = new ChangeStoryboardDelegate(this.ChangeStoryboard);
-            d.Invoke(false);
+            ChangeStoryboard(false);
         }
         #endregion
 

@@ -494,14 +494,13 @@ namespace MelbeNex
                     value = 100;
 
                 progressValue_ = value;
-                SetImageMapDelegate task = SetImageMap;
 
                 // The value picks a frame file. For example, 37 loads <base
                 // dir>\Assets\loading\37.png.
                 string path = Path.Combine(
                     Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "loading");
                 path = Path.Combine(path, value.ToString() + ".png");
-                task.Invoke(path);
+                SetImageMap(path);
             }
             catch (System.Exception ex)
             {
@@ -531,12 +530,10 @@ namespace MelbeNex
                 if (mailSavePath != null)
                     mailSavePath.UploadComplete = false;
 
-                SetImageMapDelegate task = SetImageMap;
-
                 string path = Path.Combine(
                     Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "loading");
                 path = Path.Combine(path, "0.png");
-                task.Invoke(path);
+                SetImageMap(path);
             }
             catch (System.Exception ex)
             {
@@ -562,12 +559,11 @@ namespace MelbeNex
                 // The button is hidden before the 100 frame is set. The final frame is only seen
                 // on the next start.
                 btnShowProgress.Visible = false;
-                SetImageMapDelegate task = SetImageMap;
 
                 string path = Path.Combine(
                     Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "loading");
                 path = Path.Combine(path, "100.png");
-                task.Invoke(path);
+                SetImageMap(path);
             }
             catch (System.Exception ex)
             {
@@ -575,8 +571,5 @@ namespace MelbeNex
             }
         }
         #endregion
-
-        //定义回调SetImageMapDelegate
-        private delegate void SetImageMapDelegate(string path);
     }
 }

@@ -17,7 +17,7 @@ namespace MelbeNex
         /// Static backing copy of the verify code, shared by every SettingFormData instance;
         /// UserVerifyCode reads from and writes to it.
         /// </summary>
-        private static string userVerifyCode_1;
+        private static string sharedUserVerifyCode_;
         #endregion
 
         #region Constructors
@@ -36,7 +36,7 @@ namespace MelbeNex
             isSendQuery_ = true;
             // The default filter is a hint text written in Chinese, not a real extension list; it
             // stays until UpdateFrom copies a stored filter.
-            fileTypeFilter_ = "用逗号分开(例如:.doc,.xls)";
+            fileTypeFilter_ = Common.FileTypeFilterDemo;
             linkIndateIndex_ = 0;
             userName_ = string.Empty;
             userPassword_ = string.Empty;
@@ -221,7 +221,7 @@ namespace MelbeNex
         {
             get {   
 
-                userVerifyCode_ = userVerifyCode_1;
+                userVerifyCode_ = sharedUserVerifyCode_;
 
                 return userVerifyCode_; }
             set
@@ -231,7 +231,7 @@ namespace MelbeNex
                     // Unlike the other setters, this one raises no PropertyChanged, so bound
                     // controls do not refresh when the code changes.
                     userVerifyCode_ = value.Trim();
-                    userVerifyCode_1 = userVerifyCode_;
+                    sharedUserVerifyCode_ = userVerifyCode_;
                     ResetApplyButtonEnabled();
                 }
 

@@ -122,7 +122,7 @@ namespace MelbeNex
             }
         }
 
-        public bool isUserinfUpdate
+        public bool IsUserInfoUpdate
         {
             get
             {
@@ -323,12 +323,12 @@ namespace MelbeNex
             // The hint text doubles as the "no filter" marker. Any other value turns the type
             // filter on, and an emptied box is reset to the hint text before being saved; the
             // hint itself turns it off.
-            if (SettingData.FileTypeFilter != "用逗号分开(例如:.doc,.xls)")
+            if (SettingData.FileTypeFilter != CommonHelper.Common.FileTypeFilterDemo)
             {
                 um.FileType = true;
                 if (string.IsNullOrEmpty(this.SettingData.FileTypeFilter))
                 {
-                    SettingData.FileTypeFilter = "用逗号分开(例如:.doc,.xls)";
+                    SettingData.FileTypeFilter = CommonHelper.Common.FileTypeFilterDemo;
                 }
                 um.FileFilter = this.SettingData.FileTypeFilter;
             }
@@ -377,7 +377,7 @@ namespace MelbeNex
         {
             if (!UserModel.FileType)
                 return true;
-            else if (UserModel.FileFilter == "用逗号分开(例如:.doc,.xls)")
+            else if (UserModel.FileFilter == CommonHelper.Common.FileTypeFilterDemo)
                 return true;
 
             // Names without an extension can't match any entry and always pass.
@@ -404,7 +404,7 @@ namespace MelbeNex
             if (val < UserModel.MinAttchmentSize)
                 return false;
             // A maximum of -1 means no upper limit.
-            double max = UserModel.MaxAttchmentSize == -1 ? Double.MaxValue : UserModel.MaxAttchmentSize;
+            double max = UserModel.MaxAttchmentSize == CommonHelper.Common.MaxAttachmentSize ? Double.MaxValue : UserModel.MaxAttchmentSize;
             if (val > max)
                 return false;
 

@@ -28,7 +28,7 @@ namespace MelbeNex.Forms
         public delegate void DelegateSetProgressText(string text);
         private delegate void DelegateAddItem(string attachmentname, string resttime, string value, object attachmentObj = null, string filesize = "");
         private delegate void DelegateRemoveItem(string attachmentname);
-        private delegate void DelegateUpdateItem(string attacmentindex, int value, string resttime, string speedtime = "");
+        private delegate void DelegateUpdateItem(string attachmentname, int value, string resttime, string speed = "");
         private delegate void DelegateUpdateMainProgressBar(int value);
         private delegate void DelegateCloseForm();
         private delegate void DelegateClearItem();
@@ -36,14 +36,14 @@ namespace MelbeNex.Forms
         public delegate void DelegateCancelTaskByNames(string strFilePathName);
         private ILogger logger_ = null;
         private int count_ = 0;
-        private object j;
+        private object mailItemObj_;
         /// <summary>
         /// This only stores the object for callers. Nothing in this form reads it.
         /// </summary>
         public object MailItemObj
         {
-            get { return j; }
-            set { j = value; }
+            get { return mailItemObj_; }
+            set { mailItemObj_ = value; }
         }
         public UploadProgressForm()
         {
@@ -470,14 +470,14 @@ namespace MelbeNex.Forms
         /// <summary>
         /// 根据附件名称进行更新附件的进度
         /// </summary>
-        /// <param name="attachmentindex"></param>
+        /// <param name="attachmentname"></param>
         /// <param name="value"></param>
         /// <param name="resttime"></param>
-        private void dUpdateItem(string attachmentindex, int value, string resttime, string speedtime = "")
+        private void dUpdateItem(string attachmentname, int value, string resttime, string speed = "")
         {
             try
             {
-                lvDetail.UpdataItem(attachmentindex, value, resttime, speedtime);
+                lvDetail.UpdataItem(attachmentname, value, resttime, speed);
             }
             catch (Exception ex)
             {
@@ -525,8 +525,7 @@ namespace MelbeNex.Forms
                 // controls.
                 Hide(); //隐藏
                 lvDetail.ClearItem();   //清理传输任务
-                List<TaskInfo> taskList = new List<TaskInfo>();
-                taskList = ServerMgr.Mgr.GetErrTask();
+                List<TaskInfo> taskList = ServerMgr.Mgr.GetErrTask();
                 foreach (TaskInfo task in taskList)
                 {
                     ServerMgr.Mgr.CancelTask(task.Task_Id);
