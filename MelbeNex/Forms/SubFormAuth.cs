@@ -28,9 +28,9 @@ namespace MelbeNex.Forms
         public SubFormAuth()
         {
             InitializeComponent();
-            Binding binding = new Binding("Text", Work.SettingData, "UserVerifyCode");
-            binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbCode.RealTextBox.DataBindings.Add(binding);
+            Binding bdVerifyCode = new Binding("Text", Work.SettingData, "UserVerifyCode");
+            bdVerifyCode.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbCode.RealTextBox.DataBindings.Add(bdVerifyCode);
             btnGetCode.SetStateImage(Resources.BtnBg76_27_Normal, Resources.BtnBg76_27_Hover, Resources.BtnBg76_27_Press, Resources.BtnBg76_27_NoEnabled);
             btnVerify.SetStateImage(Resources.BtnBg76_27_Normal, Resources.BtnBg76_27_Hover, Resources.BtnBg76_27_Press, Resources.BtnBg76_27_NoEnabled);
         }

@@ -30,24 +30,24 @@ namespace MelbeNex.Forms
         {
             InitializeComponent();
             // Edits go to Work.SettingData at once, like the proxy tab.
-            Binding binding = new Binding("Checked", Work.SettingData, "IsUsedCloudAttachment");
-            binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cbCloudAttachment.DataBindings.Add(binding);
-            Binding binding2 = new Binding("Checked", Work.SettingData, "IsUsedAutoUploadAttachment");
-            binding2.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cbAutoUpload.DataBindings.Add(binding2);
-            Binding binding3 = new Binding("SelectedIndex", Work.SettingData, "SizeLimitIndex");
-            binding3.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cmbSizeLimit.DataBindings.Add(binding3);
-            Binding binding4 = new Binding("Checked", Work.SettingData, "IsSendQuery");
-            binding4.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cbSendQuery.DataBindings.Add(binding4);
-            Binding binding5 = new Binding("Text", Work.SettingData, "FileTypeFilter");
-            binding5.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbFileType.RealTextBox.DataBindings.Add(binding5);
-            Binding binding6 = new Binding("SelectedIndex", Work.SettingData, "LinkIndateIndex");
-            binding6.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cmbLinkIndate.DataBindings.Add(binding6);
+            Binding bdCloudAttachment = new Binding("Checked", Work.SettingData, "IsUsedCloudAttachment");
+            bdCloudAttachment.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cbCloudAttachment.DataBindings.Add(bdCloudAttachment);
+            Binding bdAutoUpload = new Binding("Checked", Work.SettingData, "IsUsedAutoUploadAttachment");
+            bdAutoUpload.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cbAutoUpload.DataBindings.Add(bdAutoUpload);
+            Binding bdSizeLimit = new Binding("SelectedIndex", Work.SettingData, "SizeLimitIndex");
+            bdSizeLimit.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cmbSizeLimit.DataBindings.Add(bdSizeLimit);
+            Binding bdSendQuery = new Binding("Checked", Work.SettingData, "IsSendQuery");
+            bdSendQuery.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cbSendQuery.DataBindings.Add(bdSendQuery);
+            Binding bdFileType = new Binding("Text", Work.SettingData, "FileTypeFilter");
+            bdFileType.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbFileType.RealTextBox.DataBindings.Add(bdFileType);
+            Binding bdLinkIndate = new Binding("SelectedIndex", Work.SettingData, "LinkIndateIndex");
+            bdLinkIndate.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cmbLinkIndate.DataBindings.Add(bdLinkIndate);
         }
 
         /// <summary>

@@ -32,24 +32,24 @@ namespace MelbeNex.Forms
             InitializeComponent();
             // Each edit is pushed to Work.SettingData as soon as the property changes, not when
             // the control loses focus, so the settings object always holds what is on screen.
-            Binding binding = new Binding("SelectedIndex", Work.SettingData, "ProxyTypeIndex");
-            binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cmbType.DataBindings.Add(binding);
-            Binding binding2 = new Binding("Text", Work.SettingData, "ProxyAddress");
-            binding2.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbAddress.RealTextBox.DataBindings.Add(binding2);
-            Binding binding3 = new Binding("Text", Work.SettingData, "ProxyPort");
-            binding3.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbPort.RealTextBox.DataBindings.Add(binding3);
-            Binding binding4 = new Binding("Checked", Work.SettingData, "IsProxyAuth");
-            binding4.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cbAuth.DataBindings.Add(binding4);
-            Binding binding5 = new Binding("Text", Work.SettingData, "ProxyUserName");
-            binding5.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbUser.RealTextBox.DataBindings.Add(binding5);
-            Binding binding6 = new Binding("Text", Work.SettingData, "ProxyPassword");
-            binding6.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbPassword.RealTextBox.DataBindings.Add(binding6);
+            Binding bdProxyType = new Binding("SelectedIndex", Work.SettingData, "ProxyTypeIndex");
+            bdProxyType.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cmbType.DataBindings.Add(bdProxyType);
+            Binding bdProxyAddress = new Binding("Text", Work.SettingData, "ProxyAddress");
+            bdProxyAddress.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbAddress.RealTextBox.DataBindings.Add(bdProxyAddress);
+            Binding bdProxyPort = new Binding("Text", Work.SettingData, "ProxyPort");
+            bdProxyPort.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbPort.RealTextBox.DataBindings.Add(bdProxyPort);
+            Binding bdProxyAuth = new Binding("Checked", Work.SettingData, "IsProxyAuth");
+            bdProxyAuth.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cbAuth.DataBindings.Add(bdProxyAuth);
+            Binding bdProxyUser = new Binding("Text", Work.SettingData, "ProxyUserName");
+            bdProxyUser.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbUser.RealTextBox.DataBindings.Add(bdProxyUser);
+            Binding bdProxyPassword = new Binding("Text", Work.SettingData, "ProxyPassword");
+            bdProxyPassword.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbPassword.RealTextBox.DataBindings.Add(bdProxyPassword);
             // Type, address, port and the auth box are usable only in manual mode. User and
             // password also depend on cbAuth, so they are set in ResetUserAndPasswordEnabled
             // instead.
@@ -62,24 +62,24 @@ namespace MelbeNex.Forms
             cbAuth.DataBindings.Add("Enabled", rbManual, "Checked");
             // These labels follow their own Enabled state, so greying them out needs no extra code
             // when Enabled changes.
-            Binding binding7 = new Binding("ForeColor", labelType, "Enabled");
-            binding7.Format += bdFC_Format;
-            labelType.DataBindings.Add(binding7);
-            Binding binding8 = new Binding("ForeColor", labelAddress, "Enabled");
-            binding8.Format += bdFC_Format;
-            labelAddress.DataBindings.Add(binding8);
-            Binding binding9 = new Binding("ForeColor", labelPort, "Enabled");
-            binding9.Format += bdFC_Format;
-            labelPort.DataBindings.Add(binding9);
-            Binding binding10 = new Binding("ForeColor", cbAuth, "Enabled");
-            binding10.Format += bdFC_Format;
-            cbAuth.DataBindings.Add(binding10);
-            Binding binding11 = new Binding("ForeColor", labelUser, "Enabled");
-            binding11.Format += bdFC_Format;
-            labelUser.DataBindings.Add(binding11);
-            Binding binding12 = new Binding("ForeColor", labelPassword, "Enabled");
-            binding12.Format += bdFC_Format;
-            labelPassword.DataBindings.Add(binding12);
+            Binding bdLabelTypeColor = new Binding("ForeColor", labelType, "Enabled");
+            bdLabelTypeColor.Format += bdFC_Format;
+            labelType.DataBindings.Add(bdLabelTypeColor);
+            Binding bdLabelAddressColor = new Binding("ForeColor", labelAddress, "Enabled");
+            bdLabelAddressColor.Format += bdFC_Format;
+            labelAddress.DataBindings.Add(bdLabelAddressColor);
+            Binding bdLabelPortColor = new Binding("ForeColor", labelPort, "Enabled");
+            bdLabelPortColor.Format += bdFC_Format;
+            labelPort.DataBindings.Add(bdLabelPortColor);
+            Binding bdAuthColor = new Binding("ForeColor", cbAuth, "Enabled");
+            bdAuthColor.Format += bdFC_Format;
+            cbAuth.DataBindings.Add(bdAuthColor);
+            Binding bdLabelUserColor = new Binding("ForeColor", labelUser, "Enabled");
+            bdLabelUserColor.Format += bdFC_Format;
+            labelUser.DataBindings.Add(bdLabelUserColor);
+            Binding bdLabelPasswordColor = new Binding("ForeColor", labelPassword, "Enabled");
+            bdLabelPasswordColor.Format += bdFC_Format;
+            labelPassword.DataBindings.Add(bdLabelPasswordColor);
             tbPassword.IsPassWord = true;
         }
 

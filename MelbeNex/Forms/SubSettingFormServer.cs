@@ -27,15 +27,15 @@ namespace MelbeNex.Forms
         public SubSettingFormServer()
         {
             InitializeComponent();
-            Binding binding = new Binding("Text", Work.SettingData, "ServerAddress");
-            binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbServerAddress.RealTextBox.DataBindings.Add(binding);
-            Binding binding2 = new Binding("Checked", Work.SettingData, "IsUsedAuthServer");
-            binding2.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            cbAuthServer.DataBindings.Add(binding2);
-            Binding binding3 = new Binding("Text", Work.SettingData, "ServerAuthAddress");
-            binding3.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbAuthAddress.RealTextBox.DataBindings.Add(binding3);
+            Binding bdServerAddress = new Binding("Text", Work.SettingData, "ServerAddress");
+            bdServerAddress.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbServerAddress.RealTextBox.DataBindings.Add(bdServerAddress);
+            Binding bdAuthServer = new Binding("Checked", Work.SettingData, "IsUsedAuthServer");
+            bdAuthServer.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            cbAuthServer.DataBindings.Add(bdAuthServer);
+            Binding bdAuthAddress = new Binding("Text", Work.SettingData, "ServerAuthAddress");
+            bdAuthAddress.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbAuthAddress.RealTextBox.DataBindings.Add(bdAuthAddress);
             // The auth address is usable only with the auth server ticked.
             labelAuthAddress.DataBindings.Add("Enabled", cbAuthServer, "Checked");
             tbAuthAddress.DataBindings.Add("Enabled", cbAuthServer, "Checked");

@@ -29,12 +29,12 @@ namespace MelbeNex.Forms
         public SubSettingFormUserLogin()
         {
             InitializeComponent();
-            Binding binding = new Binding("Text", Work.SettingData, "UserName");
-            binding.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbUser.RealTextBox.DataBindings.Add(binding);
-            Binding binding2 = new Binding("Text", Work.SettingData, "UserPassword");
-            binding2.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
-            tbPassword.RealTextBox.DataBindings.Add(binding2);
+            Binding bdUser = new Binding("Text", Work.SettingData, "UserName");
+            bdUser.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbUser.RealTextBox.DataBindings.Add(bdUser);
+            Binding bdPassword = new Binding("Text", Work.SettingData, "UserPassword");
+            bdPassword.DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
+            tbPassword.RealTextBox.DataBindings.Add(bdPassword);
             tbPassword.IsPassWord = true;
             btnLogin.SetStateImage(Resources.BtnBg76_27_Normal, Resources.BtnBg76_27_Hover, Resources.BtnBg76_27_Press, Resources.BtnBg76_27_NoEnabled);
         }
