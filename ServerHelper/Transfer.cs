@@ -191,8 +191,8 @@ namespace ServerHelper
                                 // "X-EVRITRA-SESS-ID=ab12".
                                 strCookie_ = strCookie_.Split(';')[0];
                                 // pos is the length of the value after "=", so pos <= 1 means the
-                                // value is at most one character long. In that case the raw header is
-                                // searched for another occurrence of the name.
+                                // value is at most one character long. In that case the raw header
+                                // is searched for another occurrence of the name.
                                 int pos = strCookie_.Length - sessionCookieName.Length;
                                 // cookie搜索没找到
                                 if (pos <= 1)
